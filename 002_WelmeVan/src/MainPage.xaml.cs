@@ -1,7 +1,7 @@
 using WelmeVan.CefSharpBrower;
 using CefSharp;
 using CefSharp.Wpf;
-using HYWToolFuction;
+using LANVENIXToolFuction;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

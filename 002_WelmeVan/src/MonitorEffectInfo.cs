@@ -1,6 +1,6 @@
 using QuameNix.State;
-using HYWMsg;
-using HYWToolFuction;
+using LANVENIXMsg;
+using LANVENIXToolFuction;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

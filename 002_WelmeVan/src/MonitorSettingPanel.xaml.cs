@@ -1,5 +1,5 @@
 using QuameNix.UI.Controls.Buttons;
-using HYWToolFuction;
+using LANVENIXToolFuction;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
