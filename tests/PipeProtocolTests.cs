@@ -32,7 +32,12 @@ namespace WelmeVan.Tests
             BlockingCollection<string> disconnected = new BlockingCollection<string>();
 
             NamedPipeServer<byte[]> server = new NamedPipeServer<byte[]>(name);
-            server.ClientConnected += c => c.PushMessage(Envelope(new ReserveProtocol(), PrimaryPackType.Connected));
+            NamedPipeConnection<byte[], byte[]> connection = null;
+            server.ClientConnected += c =>
+            {
+                connection = c;
+                c.PushMessage(Envelope(new ReserveProtocol(), PrimaryPackType.Connected));
+            };
             server.ClientMessage += (c, m) => atServer.Add(m);
             server.ClientDisconnected += c => disconnected.Add("gone");
             server.Start();
@@ -43,6 +48,13 @@ namespace WelmeVan.Tests
 
             Assert.True(atClient.TryTake(out byte[] first, 10000));
             Assert.Equal(PrimaryPackType.Connected, (PrimaryPackType)WupHelper.ByteToResp<PrimaryProtocol>(first).iUrl);
+
+            connection.PushMessage(Envelope(new SwitchProtocol { strPath = @"D:\视频\a b.mp4", iReserve = 1 }, PrimaryPackType.SwitchEffect));
+            Assert.True(atClient.TryTake(out byte[] second, 10000));
+            PrimaryProtocol switchEnvelope = WupHelper.ByteToResp<PrimaryProtocol>(second);
+            Assert.Equal(PrimaryPackType.SwitchEffect, (PrimaryPackType)switchEnvelope.iUrl);
+            SwitchProtocol switched = WupHelper.ByteToResp<SwitchProtocol>(switchEnvelope.vData.ToArray());
+            Assert.Equal((@"D:\视频\a b.mp4", 1), (switched.strPath, switched.iReserve));
 
             RefreshDesignProtocol design = new RefreshDesignProtocol
             {
