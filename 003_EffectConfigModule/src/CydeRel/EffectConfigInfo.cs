@@ -5,6 +5,8 @@ using System.IO;
 using System.Timers;
 using System.Windows;
 using LANVENIXCplusplus;
+using LANVENIXToolFuction;
+using QuameNix.UI;
 using static CydeRel.EffectConfigItem;
 
 namespace CydeRel

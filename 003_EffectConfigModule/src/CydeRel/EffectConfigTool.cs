@@ -718,9 +718,7 @@ namespace CydeRel
                                     break;
                                 case "folderSelect":
                                     configItem.typeIndex = (int)(EffectType.FolderSelect);
-                                    // Here the folder-select value goes to the label item rather
-                                    // than the folder-select item.
-                                    configItem.labelItem.value = value;
+                                    configItem.folderSelItem.value = value;
                                     break;
                                 case "font":
                                     configItem.typeIndex = (int)(EffectType.Font);

@@ -1,3 +1,5 @@
+using QuameNix.UI;
+
 namespace CydeRel
 {
     /// <summary>

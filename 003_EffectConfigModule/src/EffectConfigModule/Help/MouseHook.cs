@@ -1,4 +1,5 @@
 using System;
+using App = System.Windows.Application;
 using System.Runtime.InteropServices;
 
 namespace EffectConfigModule.Help

@@ -1,7 +1,0 @@
-namespace EffectConfigModule.SpectrumHelp
-{
-    /// <summary>
-    /// Signature for a parameterless update notification.
-    /// </summary>
-    public delegate void OnUpdateEventHandler();
-}
