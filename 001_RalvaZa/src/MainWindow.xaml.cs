@@ -65,7 +65,7 @@ namespace RalvaZa
         /// </summary>
         private void MainWindow_Closed(object sender, EventArgs e)
         {
-            if (!_lastWallpaper)
+            if (_lastWallpaper)
             {
                 LANVENIXToolFuction.AssistTools.Instance.RefreshDesktop();
             }
