@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace MetalBallEffect
+{
+    /// <summary>
+    /// The entry points the renderer looks up: one view per guid, and commands passed to it.
+    /// </summary>
+    public class EffectViewImpl
+    {
+        static Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+
+        public static FrameworkElement CreateView(string guid, int monitorIndex, string dllPath)
+        {
+            if (!_effectManger.ContainsKey(guid))
+            {
+                _effectManger[guid] = new EffectView(monitorIndex, dllPath);
+            }
+            return _effectManger[guid];
+        }
+
+        public static void NotifyEffect(Dictionary<string, object> cfg)
+        {
+            try
+            {
+                if (cfg.TryGetValue("guid", out object guid) && _effectManger.TryGetValue(guid.ToString(), out EffectView view))
+                {
+                    view?.NotifyEffect(cfg);
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}
