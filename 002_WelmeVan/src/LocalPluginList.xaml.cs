@@ -86,13 +86,13 @@ namespace WelmeVan
         private void PluginOn_Click(object sender, RoutedEventArgs e)
         {
             LocalPluginItem item = (LocalPluginItem)((MenuItem)sender).DataContext;
-            MainVM.Instance.PluginSwitchCmd?.Execute(item);
+            MainVM.Instance.curMonitorEffectSetting.SwitchPlugin(item.sIdentifyKey, true);
         }
 
         private void PluginOff_Click(object sender, RoutedEventArgs e)
         {
             LocalPluginItem item = (LocalPluginItem)((MenuItem)sender).DataContext;
-            MainVM.Instance.PluginSwitchCmd?.Execute(item);
+            MainVM.Instance.curMonitorEffectSetting.SwitchPlugin(item.sIdentifyKey, false);
         }
         #endregion
     }

@@ -426,7 +426,7 @@ namespace WelmeVan
                         if (obj != null && obj is LocalWebItem)
                         {
                             LocalWebItem item = obj as LocalWebItem;
-                            vExitsWebList.Remove(item.EffectPath);
+                            vExitsWebList.Remove(item.EffectJsonPath);
                             vLocalWebList.Remove(item);
                         }
                     }

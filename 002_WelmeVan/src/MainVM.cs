@@ -1159,6 +1159,7 @@ namespace WelmeVan
                 // 设置值
 
                 Set(() => iDownCur, ref _iDownCur, value);
+                iDownCurProcess = iDownMax > 0 ? (int)(value * 100 / iDownMax) : 0;
             }
         }
 

@@ -10,6 +10,7 @@ using CefSharp;
 using QuameNix.UI.Controls.Buttons;
 using WelmeVan.CefSharpBrower;
 using CefSharp.Wpf;
+using LANVENIXToolFuction;
 using RenvaNia;
 using WelmeVan.Models;
 
