@@ -42,9 +42,13 @@ namespace WelmeVan.Tests
             server.ClientDisconnected += c => disconnected.Add("gone");
             server.Start();
 
+            // The renderer may report before its end is connected; the report still arrives.
             NamedPipeClient<byte[]> client = new NamedPipeClient<byte[]>(name);
             client.ServerMessage += (c, m) => atClient.Add(m);
+            client.PushMessage(Envelope(new ReserveProtocol(), PrimaryPackType.LoadedSuccend));
             client.Start();
+            Assert.True(atServer.TryTake(out byte[] loaded, 10000));
+            Assert.Equal(PrimaryPackType.LoadedSuccend, (PrimaryPackType)WupHelper.ByteToResp<PrimaryProtocol>(loaded).iUrl);
 
             Assert.True(atClient.TryTake(out byte[] first, 10000));
             Assert.Equal(PrimaryPackType.Connected, (PrimaryPackType)WupHelper.ByteToResp<PrimaryProtocol>(first).iUrl);

@@ -147,12 +147,13 @@ namespace NamedPipeWrapper
     }
 
     /// <summary>
-    /// Connects to a server's pipe name in the background and reads what it sends.
+    /// Connects to a server's pipe name in the background and reads what it sends. Messages
+    /// pushed before the connection is made are sent once it is.
     /// </summary>
     public class NamedPipeClient<T> where T : class
     {
         private readonly string _pipeName;
-        private readonly ManualResetEventSlim _connected = new ManualResetEventSlim();
+        private readonly List<T> _pending = new List<T>();
         private NamedPipeConnection<T, T> _connection;
 
         public event ConnectionMessageEventHandler<T, T> ServerMessage;
@@ -177,23 +178,34 @@ namespace NamedPipeWrapper
                     stream.Dispose();
                     return;
                 }
-                _connection = new NamedPipeConnection<T, T>(stream);
-                _connection.ReceiveMessage += (c, message) => ServerMessage?.Invoke(c, message);
-                _connection.Disconnected += c => Disconnected?.Invoke(c);
-                _connected.Set();
-                _connection.Open();
+                NamedPipeConnection<T, T> connection = new NamedPipeConnection<T, T>(stream);
+                connection.ReceiveMessage += (c, message) => ServerMessage?.Invoke(c, message);
+                connection.Disconnected += c => Disconnected?.Invoke(c);
+                lock (_pending)
+                {
+                    _connection = connection;
+                    foreach (T message in _pending)
+                    {
+                        connection.PushMessage(message);
+                    }
+                    _pending.Clear();
+                }
+                connection.Open();
             })
             { IsBackground = true }.Start();
         }
 
-        public bool WaitForConnection(int millisecondsTimeout)
-        {
-            return _connected.Wait(millisecondsTimeout);
-        }
-
         public void PushMessage(T message)
         {
-            _connection?.PushMessage(message);
+            lock (_pending)
+            {
+                if (_connection == null)
+                {
+                    _pending.Add(message);
+                    return;
+                }
+            }
+            _connection.PushMessage(message);
         }
 
         public void Stop()
