@@ -141,6 +141,11 @@ namespace WelmeVan.Tests
             Assert.True(onDisk.lCreatTime > 0);
             Assert.Equal(onDisk.sName, reported.sName);
 
+            // WelmeVan lists the design by reading design.cfg (MainVM.LoadDesign).
+            WelmeVan.EffectDesignJson listed = Newtonsoft.Json.JsonConvert.DeserializeObject<WelmeVan.EffectDesignJson>(File.ReadAllText(reportedPath));
+            Assert.Equal((onDisk.sEffectName, onDisk.sName, onDisk.sConfigFile, onDisk.sThumbFile, onDisk.lCreatTime, onDisk.sDesignRatio, onDisk.email),
+                (listed.sEffectName, listed.sName, listed.sConfigFile, listed.sThumbFile, listed.lCreatTime, listed.sDesignRatio, listed.email));
+
             // The chosen file is copied into the design and named there without its folder.
             Assert.Equal("png", File.ReadAllText(folder + "photo.png"));
             var values = EffectConfigTool.GetLastConfig(folder + "config.cfg");
