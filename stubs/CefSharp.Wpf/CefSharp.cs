@@ -150,21 +150,14 @@ namespace CefSharp
 namespace CefSharp.SchemeHandler
 {
     /// <summary>
-    /// Serves the files of rootFolder under scheme://hostName/, with defaultPage for the bare
-    /// host.
+    /// Would serve the files of rootFolder under scheme://hostName/; with no browser it serves
+    /// nothing.
     /// </summary>
     public class FolderSchemeHandlerFactory : ISchemeHandlerFactory
     {
         public FolderSchemeHandlerFactory(string rootFolder, string schemeName = null, string hostName = null, string defaultPage = "index.html")
         {
-            RootFolder = rootFolder;
-            HostName = hostName;
-            DefaultPage = defaultPage;
         }
-
-        public string RootFolder { get; }
-        public string HostName { get; }
-        public string DefaultPage { get; }
     }
 }
 

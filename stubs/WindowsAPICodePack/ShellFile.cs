@@ -16,18 +16,11 @@ namespace Microsoft.WindowsAPICodePack.Shell
 
     public class ShellFile : IDisposable
     {
-        private ShellFile(string path)
-        {
-            Path = path;
-        }
-
-        public string Path { get; }
-
         public ShellThumbnail Thumbnail { get; } = new ShellThumbnail();
 
         public static ShellFile FromFilePath(string path)
         {
-            return new ShellFile(path);
+            return new ShellFile();
         }
 
         public void Dispose()
