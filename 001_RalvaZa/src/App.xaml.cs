@@ -48,7 +48,13 @@ namespace RalvaZa
             {
                 EffectClient.Instance.Start(vm.Guid);
             }
-            new MainWindow().Show();
+            // Started by WelmeVan, the window shows itself once it is placed behind the icons, so
+            // a failed effect load leaves none on screen.
+            MainWindow window = new MainWindow();
+            if (vm.DebugMode)
+            {
+                window.Show();
+            }
         }
     }
 }

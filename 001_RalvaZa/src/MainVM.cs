@@ -45,5 +45,10 @@ namespace RalvaZa
         {
             _runPluginList.Remove(key);
         }
+
+        public bool IsRunPlugin(string key)
+        {
+            return _runPluginList.ContainsKey(key);
+        }
     }
 }

@@ -445,8 +445,7 @@ namespace RalvaZa
                 Win32.ScreenToClient(realParentHandle, ref point);
                 double dpi = AssistTools.Instance.GetDpiFromVisual(this);
                 // WorkRect is divided by the visual's DPI scale to get the WPF size. For example,
-                // 3840x2160 at scale 2.0 gives 1920x1080. The same values are then passed to
-                // SetWindowPos.
+                // 3840x2160 at scale 2.0 gives 1920x1080. SetWindowPos takes the pixel size.
                 int childWidth = (int)(workRect.Width / dpi);
                 int childHeight = (int)(workRect.Height / dpi);
                 bool bfulls = workRect.Left == 0 && workRect.Top == 0 ? false : true;
@@ -479,7 +478,7 @@ namespace RalvaZa
                 Win32.SetWindowLong(windowHandle, (int)Win32.GWL.GWL_EXSTYLE, new IntPtr(oldWindowLong.ToInt32() | (int)Win32.WS_EX.WS_EX_NOACTIVATE));
                 // SWP_NOZORDER means the HWND_BOTTOM argument is ignored; only position and size
                 // are applied.
-                Win32.SetWindowPos(windowHandle, (IntPtr)(Win32.SpecialWindowHandles.HWND_BOTTOM), point.X, point.Y, childWidth, childHeight, (int)(Win32.SetWindowPosFlags.SWP_NOACTIVATE | Win32.SetWindowPosFlags.SWP_NOZORDER));
+                Win32.SetWindowPos(windowHandle, (IntPtr)(Win32.SpecialWindowHandles.HWND_BOTTOM), point.X, point.Y, (int)workRect.Width, (int)workRect.Height, (int)(Win32.SetWindowPosFlags.SWP_NOACTIVATE | Win32.SetWindowPosFlags.SWP_NOZORDER));
                 Show();
                 // The full-screen polling starts only once the window sits behind the desktop, so
                 // in debug window mode the effect is never paused automatically.

@@ -22,6 +22,7 @@ namespace RalvaZa
         public PluginCtrl()
         {
             Content = _host;
+            Panel.SetZIndex(this, 1);
             MainVM.Instance.BasePlugin = this;
             Loaded += OnLoaded;
         }
@@ -44,11 +45,17 @@ namespace RalvaZa
             Notify(key, "init", new Dictionary<string, object>() { { "dpi", _dpi.ToString() } });
         }
 
+        /// <summary>
+        /// Starts the plug-ins that are turned on.
+        /// </summary>
         public void Start()
         {
             foreach (string key in _plugins.Keys)
             {
-                Start(key);
+                if (MainVM.Instance.IsRunPlugin(key))
+                {
+                    Start(key);
+                }
             }
         }
 

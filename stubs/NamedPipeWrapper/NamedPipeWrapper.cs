@@ -126,8 +126,8 @@ namespace NamedPipeWrapper
                 {
                     _connections.Add(connection);
                 }
-                ClientConnected?.Invoke(connection);
                 connection.Open();
+                ClientConnected?.Invoke(connection);
             }
         }
 
@@ -179,6 +179,7 @@ namespace NamedPipeWrapper
                 NamedPipeConnection<T, T> connection = new NamedPipeConnection<T, T>(stream);
                 connection.ReceiveMessage += (c, message) => ServerMessage?.Invoke(c, message);
                 connection.Disconnected += c => Disconnected?.Invoke(c);
+                connection.Open();
                 lock (_pending)
                 {
                     _connection = connection;
@@ -188,7 +189,6 @@ namespace NamedPipeWrapper
                     }
                     _pending.Clear();
                 }
-                connection.Open();
             })
             { IsBackground = true }.Start();
         }
