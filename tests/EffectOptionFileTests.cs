@@ -26,6 +26,7 @@ namespace WelmeVan.Tests
         [Theory]
         [InlineData("005_MetalBallEffect", "MetalBallEffect_v1.0")]
         [InlineData("008_TurbulenceTunnelEffect", "TurbulenceTunnelEffect_v1.0")]
+        [InlineData("006_MpvEffectModule", "VideoEffectModule_v1.0")]
         public void OptionFileHoldsEveryKeyTheEffectHandles(string folder, string effectName)
         {
             string root = Path.Combine(RepoRoot(), folder);
@@ -37,12 +38,17 @@ namespace WelmeVan.Tests
 
             string view = File.ReadAllText(Path.Combine(root, "src", "EffectView.xaml.cs"));
             string handler = view.Substring(view.IndexOf("void OnConfigValueChange(string key, string value)"));
-            handler = handler.Substring(0, handler.IndexOf("internal void MouseEvent"));
+            handler = handler.Substring(0, handler.IndexOf("\n        }\n"));
             string[] handled = Regex.Matches(handler, "case \"(\\w+)\":").Select(m => m.Groups[1].Value).ToArray();
             Assert.NotEmpty(handled);
             Assert.Subset(info.items.Select(i => i.key).ToHashSet(), handled.ToHashSet());
 
-            // The package descriptor names the same key and the DLL it ships.
+            // The package descriptor names the same key and the DLL it ships; the video module is
+            // built in and has none.
+            if (!Directory.Exists(Path.Combine(root, "Package")))
+            {
+                return;
+            }
             using JsonDocument package = JsonDocument.Parse(File.ReadAllText(Path.Combine(root, "Package", "config.json")));
             Assert.Equal(effectName, package.RootElement.GetProperty("sIdentifyKey").GetString());
             Assert.True(File.Exists(Path.Combine(root, "Package", package.RootElement.GetProperty("sThumbPicName").GetString())));

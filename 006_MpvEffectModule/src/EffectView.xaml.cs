@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows;
 using System.Windows.Controls;
 using MpvEffectModule.Local;
 using MpvEffectModule.ViewModel;
@@ -15,13 +16,81 @@ namespace MpvEffectModule
         private readonly EffectViewModel vm;
         private MpvPlayer _player;
         private bool _start;
+        private readonly int _monitorIndex;
+        private CydeRel.EffectConfigInfo _effectConfig;
+        private EffectConfigModule.ConfigWindow _configWindow;
 
         public EffectView(int monitorIndex, string dllPath)
         {
             InitializeComponent();
             DataContext = vm = EffectViewModel.Instance;
             vm.dllPath = dllPath;
+            _monitorIndex = monitorIndex;
             vm.RefreshVideo += (s, e) => ApplySettings();
+            Loaded += EffectView_Loaded;
+        }
+
+        /// <summary>
+        /// Reads the embedded option file with the options saved for this monitor laid over it,
+        /// and applies every option.
+        /// </summary>
+        private void EffectView_Loaded(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                Uri uri = new Uri("pack://application:,,,/MpvEffectModule;Component/Resources/config.json");
+                using (StreamReader reader = new StreamReader(Application.GetResourceStream(uri).Stream, System.Text.Encoding.UTF8))
+                {
+                    _effectConfig = CydeRel.EffectConfigTool.EffectConfigParseString(reader.ReadToEnd(), vm.dllPath, "VideoEffectModule_v1.0", _monitorIndex);
+                }
+                foreach (var item in _effectConfig.items)
+                {
+                    OnConfigValueChange(item.key, item.GetValue());
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void ShowConfig()
+        {
+            if (_effectConfig == null)
+            {
+                return;
+            }
+            _configWindow?.Close();
+            _configWindow = new EffectConfigModule.ConfigWindow(this);
+            _configWindow.actValueChange += OnConfigValueChange;
+            _configWindow.SetDataContext(_effectConfig);
+            _configWindow.Closing += (s, e) => _configWindow = null;
+            _configWindow.Show();
+        }
+
+        private void OnConfigValueChange(string key, string value)
+        {
+            switch (key)
+            {
+                case "isMuted":
+                    vm.isMuted = bool.Parse(value);
+                    break;
+                case "strechMode":
+                    vm.strechMode = int.Parse(value);
+                    break;
+                case "iDrakVal":
+                    vm.iDrakVal = int.Parse(value);
+                    break;
+                case "Hue":
+                    vm.Hue = double.Parse(value);
+                    break;
+                case "Saturation":
+                    vm.Saturation = double.Parse(value);
+                    break;
+                case "Luminosity":
+                    vm.Luminosity = double.Parse(value);
+                    break;
+            }
+            vm.Refresh();
         }
 
         private MpvPlayer Player => _player ??= new MpvPlayer(Panel.Handle);
@@ -87,6 +156,9 @@ namespace MpvEffectModule
                     case "exit":
                         _start = false;
                         _player?.Command("stop");
+                        break;
+                    case "config":
+                        ShowConfig();
                         break;
                 }
             }
