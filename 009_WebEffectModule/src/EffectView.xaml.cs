@@ -605,6 +605,10 @@ namespace WebEffectModule
             if (e.IsLoading == false)
             {
                 InitializeAudioVisualizer();
+                if (_start)
+                {
+                    _audioVisual.StartRecording();
+                }
                 if (vm.effectConfig == null || vm.effectConfig.items == null)
                 {
                     System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>

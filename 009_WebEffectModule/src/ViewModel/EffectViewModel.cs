@@ -16,7 +16,10 @@ namespace WebEffectModule.ViewModel
         private string _dllPath = "";
         private string _dllDictPath = "";
         private string _sDefaultPath = "";
-        private string _sEffectInfo = "";
+        /// <summary>
+        /// Base64 of "{}": an item without a page, so the default page shows until one is sent.
+        /// </summary>
+        private string _sEffectInfo = "e30=";
         private string _sEffectFunction = "";
         private string _sLocalPath = "";
         private string _sEffectPath = "";
