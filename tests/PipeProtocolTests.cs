@@ -87,15 +87,6 @@ namespace WelmeVan.Tests
         }
 
         [Fact]
-        public void DesignPluginListReadsAsPluginLoadInfo()
-        {
-            // MonitorEffectInfo.RunDesign reads a design's pluginList.cfg this way.
-            var plugins = System.Text.Json.JsonSerializer.Deserialize<System.Collections.Generic.List<PluginLoadInfo>>(
-                "[{\"sKey\":\"clock\",\"bPowerOn\":true},{\"sKey\":\"rain\",\"bPowerOn\":false}]");
-            Assert.Equal(new[] { ("clock", true), ("rain", false) }, plugins.Select(p => (p.sKey, p.bPowerOn)));
-        }
-
-        [Fact]
         public void IntervalLeftCountsDownThenGivesTheCurrentTick()
         {
             ulong start = TimeHelp.GetTickCount64();

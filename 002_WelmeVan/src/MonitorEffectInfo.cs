@@ -283,13 +283,13 @@ namespace WelmeVan
             AssistTools.Instance.RefreshDesktop();
         }
 
-        public void StopEffect()
+        public void StopEffect(bool bStopAutoSwitch = true)
         {
             if (bMultiprocess)
             {
                 // The playlist timer is stopped first, so it cannot start another item after the
-                // effect stops.
-                if (bStartAutoSwitch)//强制关闭播放器
+                // effect stops; switching from one web item to the next keeps it.
+                if (bStopAutoSwitch && bStartAutoSwitch)//强制关闭播放器
                 {
                     StopAutoSwitch();
                 }
@@ -599,7 +599,7 @@ namespace WelmeVan
                     if (bStartEffect)//如果处于运行状态
                     {
                         bStartEffect = false;//先关闭
-                        StopEffect();
+                        StopEffect(false);
                     }
                     sWebPath = it.EffectPath;
                     sWebInfo = cmdStr;
@@ -1059,13 +1059,13 @@ namespace WelmeVan
             }
             else
             {
-                int nextIndex = 0;
+                int nextIndex = -1;
                 if (string.IsNullOrEmpty(sCurPlayListKey))//为空说明是从空白切换过来的
                     return vPlayList[0];
 
 
                 // Sequential order wraps around. With keys A, B, C, current B gives C and current
-                // C gives A. A key not found in the list leaves nextIndex at 0, so B is returned.
+                // C gives A. A key not found in the list leaves nextIndex at -1, so A is returned.
                 // With duplicate keys the first match is used.
                 if (vPlayList[vPlayList.Count - 1].EffectKey == sCurPlayListKey)
                     return vPlayList[0];

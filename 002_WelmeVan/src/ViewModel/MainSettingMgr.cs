@@ -662,9 +662,9 @@ namespace WelmeVan.ViewModel
 
                     foreach (LocalPlayListItem pi in vOri)
                     {
-                        // Only type 3 entries whose EffectKey names an existing file survive. All
-                        // others are dropped on load and are lost if the list is saved again.
-                        if (pi.Type == 3 && System.IO.File.Exists(pi.EffectKey))
+                        // A design entry (type 3) whose file is gone is dropped; all others
+                        // are kept.
+                        if (pi.Type != 3 || System.IO.File.Exists(pi.EffectKey))
                         {
                             vTemp.Add(pi);
                         }
