@@ -492,8 +492,7 @@ namespace TurbulenceTunnelEffect
                         this._bAutoHue = autohue;
                         if (!autohue)
                         {
-                            // EffHue also writes _curHue, so ImgHue returns to whichever of imgHue
-                            // and EffHue was applied last.
+                            // ImgHue returns to the picture hue kept by imgHue.
                             _effect.ImgHue = _curHue;
                         }
                         break;
@@ -536,7 +535,7 @@ namespace TurbulenceTunnelEffect
                 case "EffHue":
                     {
                         var hue = int.Parse(value) / 10.0;
-                        _effect.EffHue = _curHue = hue;
+                        _effect.EffHue = hue;
                     }
                     break;
                 case "EffSat":

@@ -6,7 +6,7 @@ using System.Windows.Data;
 
 namespace EffectConfigModule.Convert
 {
-    public sealed class FolderDropdownToImageConverter : IValueConverter
+    public sealed class FolderDropdownToImageConverter : IValueConverter, IMultiValueConverter
     {
         /// <summary>
         /// Lazy keeps one shared instance, created on first use of Instance.
@@ -72,6 +72,20 @@ namespace EffectConfigModule.Convert
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // One-way only: an image cannot be turned back into a selection.
+            return null;
+        }
+
+        /// <summary>
+        /// The same for a MultiBinding whose first value is the folderDropdown; the others only make
+        /// the image follow them, such as the chosen value.
+        /// </summary>
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            return Convert(values[0], targetType, parameter, culture);
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
+        {
             return null;
         }
     }
