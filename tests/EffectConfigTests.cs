@@ -93,8 +93,12 @@ namespace WelmeVan.Tests
             // Loading a saved file sets only the keys it holds; a file path without a drive is
             // taken relative to the file's folder.
             EffectConfigInfo other = Parse("SaveLoadOther", out _);
-            other.LoadConfigPath(cfg);
             EffectConfigItem Other(string key) => other.items.Single(i => i.key == key);
+            // The settings window reports a list to the effect when its items are set from code.
+            var listChanges = new System.Collections.Generic.List<string>();
+            Other("words").listItem.PropertyChanged += (s, e) => listChanges.Add(e.PropertyName);
+            other.LoadConfigPath(cfg);
+            Assert.Equal(new[] { "items" }, listChanges);
             Assert.False(Other("on").checkboxItem.value);
             Assert.Equal(77, Other("speed").sliderItem.value);
             Assert.Equal(new[] { "p", "q", "r" }, Other("words").listItem.items.Select(v => v.value));

@@ -153,17 +153,21 @@ namespace CydeRel
         public string separator { get => _separator; set => Set(nameof(separator), ref _separator, value); }
         public ObservableCollection<listValue> items { get; } = new ObservableCollection<listValue>();
 
+        /// <summary>
+        /// Refills items from the joined text, then raises a change of items, so a view bound to
+        /// it learns that the whole list was set from code.
+        /// </summary>
         public void SetValue(string value)
         {
             items.Clear();
-            if (string.IsNullOrEmpty(value))
+            if (!string.IsNullOrEmpty(value))
             {
-                return;
+                foreach (string part in string.IsNullOrEmpty(separator) ? new[] { value } : value.Split(separator))
+                {
+                    items.Add(new listValue() { value = part });
+                }
             }
-            foreach (string part in string.IsNullOrEmpty(separator) ? new[] { value } : value.Split(separator))
-            {
-                items.Add(new listValue() { value = part });
-            }
+            RaisePropertyChanged(nameof(items));
         }
 
         public string GetValue()

@@ -221,6 +221,12 @@ namespace EffectConfigModule
             OnValueChange(item.key, item.checkboxItem.value.ToString());
         }
 
+        private void list_change(object sender, RoutedEventArgs e)
+        {
+            EffectConfigItem item = ((FrameworkElement)sender).DataContext as EffectConfigItem;
+            OnValueChange(item.key, item.listItem.GetValue());
+        }
+
         /// <summary>
         /// 下拉框
         /// </summary>
