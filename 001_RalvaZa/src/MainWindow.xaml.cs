@@ -270,7 +270,7 @@ namespace RalvaZa
                 d.Add("guid", _guid);
                 d.Add("command", "init");
                 d.Add("infos", MainVM.Instance.Command);
-                d.Add("dpi", _monitorDpi.ToString());
+                d.Add("dpi", _monitorDpi.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 _pluginItem?.notifyMethod?.Invoke(null,new object[]{d} );
                 plugin.SetWindowDpi(_monitorDpi);
             });
@@ -630,6 +630,7 @@ namespace RalvaZa
             // The window is hidden and the desktop redrawn before exit, so no stale frame is left
             // behind the icons.
             Hide();
+            _notifyIcon?.Dispose();
             AssistTools.Instance.RefreshDesktop();
             Environment.Exit(0);
         }
@@ -682,12 +683,12 @@ namespace RalvaZa
                         }
                     }
                     MainVM.Instance.InsertRunPluginList(info.sKey, info);
-                    MainVM.Instance.BasePlugin.Start(info.sKey);
+                    MainVM.Instance.BasePlugin?.Start(info.sKey);
                 }
                 else
                 {
                     MainVM.Instance.RemoveRunPluginList(info.sKey);
-                    MainVM.Instance.BasePlugin.Stop(info.sKey);
+                    MainVM.Instance.BasePlugin?.Stop(info.sKey);
                 }
             });
         }

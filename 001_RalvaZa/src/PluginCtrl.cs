@@ -42,7 +42,7 @@ namespace RalvaZa
         {
             _plugins[key] = new PluginInfo() { ctrl = view, obj = item };
             _host.Children.Add(view);
-            Notify(key, "init", new Dictionary<string, object>() { { "dpi", _dpi.ToString() } });
+            Notify(key, "init", new Dictionary<string, object>() { { "dpi", _dpi.ToString(System.Globalization.CultureInfo.InvariantCulture) } });
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace WelmeVan
                     Content = impl.GetMethod("CreateView", BindingFlags.Public | BindingFlags.Static)
                         .Invoke(null, new object[] { _guid, _monitorIndex, fullPath }) as FrameworkElement;
                     _dllPath = fullPath;
-                    Notify("init", new Dictionary<string, object>() { { "infos", "" }, { "dpi", AssistTools.Instance.GetDpiFromVisual(this).ToString() } });
+                    Notify("init", new Dictionary<string, object>() { { "infos", "" }, { "dpi", AssistTools.Instance.GetDpiFromVisual(this).ToString(System.Globalization.CultureInfo.InvariantCulture) } });
                 }
                 Notify("start");
             }

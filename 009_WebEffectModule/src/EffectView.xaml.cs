@@ -357,7 +357,7 @@ namespace WebEffectModule
                             }
                             if (cfg.ContainsKey("dpi"))
                             {
-                                _dpi = double.Parse(cfg["dpi"].ToString());
+                                _dpi = double.Parse(cfg["dpi"].ToString(), System.Globalization.CultureInfo.InvariantCulture);
                             }
                             else
                             {

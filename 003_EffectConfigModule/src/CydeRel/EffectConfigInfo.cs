@@ -339,10 +339,12 @@ namespace CydeRel
         /// </summary>
         public bool SelectConfigPath(uint innerId, bool load = false)
         {
+            bool bFind = false;
             for (int i = 0; i < configFileItems.Count; i++)
             {
                 if (configFileItems[i].index == innerId)
                 {
+                    bFind = true;
                     curSwitchIndex = i;
                     curIndexName = configFileItems[i].fileName;
                     innerFileIndex = configFileItems[curSwitchIndex].index;
@@ -352,7 +354,7 @@ namespace CydeRel
                     }
                 }
             }
-            return false;
+            return bFind;
         }
 
         /// <summary>

@@ -140,8 +140,8 @@ namespace CydeRel
             psi.ArgumentList.Add(configFile??"");
 
             // The tool is started without waiting, so the thumbnail may not exist yet when this
-            // returns.
-            Process.Start(psi);
+            // returns; only the handle to it is released.
+            Process.Start(psi)?.Dispose();
         }
         /// <summary>
         /// Saves a shareable design: config.cfg with the values, design.cfg with its description,
@@ -207,7 +207,12 @@ namespace CydeRel
                                             } 
                                         }
                                     }
-                                    catch { }
+                                    catch (Exception ex)
+                                    {
+                                        // A file that could not be copied is not named in the design.
+                                        fileCopy = "";
+                                        MessageBox.Show(ex.ToString());
+                                    }
                                     // For example, "C:\pics\a.png" is stored as "a.png" and copied
                                     // to the design folder.
                                     config.vConfig.Add(new ConfigItem() { sKey = item.key, sValue = fileCopy });
@@ -384,12 +389,12 @@ namespace CydeRel
                                                     configItem.folderItem.items.Add(Path.GetFileName(items));
                                                 else
                                                 {
-                                                    // The filter is matched as a substring, so
-                                                    // "*.png;*.jpg" accepts "a.png"; a file with no
-                                                    // extension gives "*", which matches any filter
-                                                    // containing "*".
+                                                    // Each entry of the filter is matched whole,
+                                                    // in any letter case, so "*.png;*.jpg" accepts
+                                                    // "a.PNG" but not "a.pn" or a file with no
+                                                    // extension.
                                                     string ext = "*" +Path.GetExtension(items);
-                                                    if (configItem.folderItem.filter.IndexOf(ext) != -1)
+                                                    if (Array.Exists(configItem.folderItem.filter.Split(';'), f => string.Equals(f.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
                                                     {
                                                         configItem.folderItem.items.Add(Path.GetFileName(items));
 
@@ -542,7 +547,7 @@ namespace CydeRel
                                                 else
                                                 {
                                                     string ext = "*" + Path.GetExtension(items);
-                                                    if (configItem.folderItem.filter.IndexOf(ext) != -1)
+                                                    if (Array.Exists(configItem.folderItem.filter.Split(';'), f => string.Equals(f.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
                                                     {
                                                         configItem.folderItem.items.Add(Path.GetFileName(items));
                                                     }
@@ -701,7 +706,7 @@ namespace CydeRel
                                                     else
                                                     {
                                                         string ext = "*" + Path.GetExtension(items);
-                                                        if (configItem.folderItem.filter.IndexOf(ext) != -1)
+                                                        if (Array.Exists(configItem.folderItem.filter.Split(';'), f => string.Equals(f.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
                                                         {
                                                             configItem.folderItem.items.Add(Path.GetFileName(items));
 

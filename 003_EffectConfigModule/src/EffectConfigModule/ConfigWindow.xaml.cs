@@ -109,12 +109,13 @@ namespace EffectConfigModule
 
         }
         /// <summary>
-        /// Undoes the mouse shielding turned on at load and closes the child windows. _sdw is not
-        /// closed here, so a design window can outlive this one.
+        /// Undoes the mouse shielding turned on at load, releases the key repeat timer and closes
+        /// the child windows. _sdw is not closed here, so a design window can outlive this one.
         /// </summary>
         private void OnClosedEvent(object sender, EventArgs e)
         {
             MouseHookManager.Instance.SetShieldMouse(false);
+            _keyDownTimer.Dispose();
             if (_sw != null)
             {
                 _sw.Close();
@@ -175,7 +176,7 @@ namespace EffectConfigModule
 
         /// <summary>
         /// Saves to the current config path before closing; if the save throws, the window stays
-        /// open and the error is dropped.
+        /// open and the error is shown.
         /// </summary>
         private void Close_Click(object sender, RoutedEventArgs e)
         {
@@ -184,9 +185,9 @@ namespace EffectConfigModule
                 EffectConfigTool.SaveConfig(_vm, _vm.effectConfigPath);
                 Close();
             }
-            catch
+            catch (Exception ex)
             {
-
+                System.Windows.MessageBox.Show(ex.Message);
             }
         }
 
@@ -659,6 +660,15 @@ namespace EffectConfigModule
                 _keyDownTimer.Stop();
             }
 
+        }
+
+        /// <summary>
+        /// A slider that loses focus (another window, another control) gets no KeyUp, so the
+        /// repeats stop here.
+        /// </summary>
+        private void Slider_LostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+            _keyDownTimer.Stop();
         }
 
         /// <summary>

@@ -47,9 +47,9 @@ namespace EffectConfigModule
                     MessageBox.Show("文件名为空");
                     return;
                 }
-                // Rejects characters that are not allowed in file names. The quote in the class is
-                // the typographic left quote, not an ASCII double quote.
-                if (System.Text.RegularExpressions.Regex.IsMatch(file, @"[?\\*|“<>:/]"))
+                // Rejects characters that are not allowed in file names, the ASCII double quote and
+                // the typographic left quote among them.
+                if (System.Text.RegularExpressions.Regex.IsMatch(file, @"[?\\*|""“<>:/]"))
                 {
                     MessageBox.Show(@"名字不能含有? * : "" < > \ / | ");
                     return;

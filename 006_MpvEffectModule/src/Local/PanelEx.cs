@@ -41,16 +41,22 @@ namespace MpvEffectModule.Local
                 // itself and not only inside the client area.
                 var h = GetWindowDC(this.Handle);
                 var g = Graphics.FromHdc(h);
-                // Every side uses the ARGB of the brush; any brush that is not a SolidColorBrush
-                // throws an InvalidCastException here.
-                ControlPaint.DrawBorder(g, new Rectangle(0, 0, this.Width, this.Height), System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
-                    , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
-                    , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
-                    , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid);
-                // The Graphics object is disposed before the DC is released, and each GetWindowDC
-                // needs a matching ReleaseDC.
-                g.Dispose();
-                ReleaseDC(this.Handle, h);
+                try
+                {
+                    // Every side uses the ARGB of the brush; any brush that is not a SolidColorBrush
+                    // throws an InvalidCastException here.
+                    ControlPaint.DrawBorder(g, new Rectangle(0, 0, this.Width, this.Height), System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
+                        , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
+                        , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
+                        , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid);
+                }
+                finally
+                {
+                    // The Graphics object is disposed before the DC is released, and each
+                    // GetWindowDC needs a matching ReleaseDC, even when the drawing throws.
+                    g.Dispose();
+                    ReleaseDC(this.Handle, h);
+                }
             }
         }
 

@@ -137,11 +137,9 @@ namespace EffectConfigModule.Help
         protected override int HookCallbackProcedure(int nCode, int wParam, IntPtr lParam)
         {
             //确定绑定了监听事件 且返回值是大于0的值
-            if ((nCode > -1) && (this.MouseDown != null || this.MouseUp != null || this.MouseMove != null))
+            if ((nCode > -1) && (this.MouseDown != null || this.MouseUp != null || this.MouseMove != null || this.MouseWheel != null || this.Click != null || this.DoubleClick != null))
             {
-                // Negative nCode values are passed on untouched. Because of the subscriber check
-                // above, wheel, Click and DoubleClick handlers run only when MouseDown, MouseUp or
-                // MouseMove is also subscribed.
+                // Negative nCode values, or no subscriber, are passed on untouched.
                 MouseLLHookStruct mouseHookStruct = (MouseLLHookStruct)Marshal.PtrToStructure(lParam, typeof(MouseLLHookStruct));
                 MouseButtons button = GetButton(wParam);
                 MouseEventType mouseEvent = GetEventType(wParam);
