@@ -164,6 +164,8 @@ namespace WelmeVan
                 bool isOpend = Mutex.TryOpenExisting($"____MUTEX_RalvaZa_EXE_NAMEPIPE_{_guid}__", out existinMutex);
                 if (isOpend)
                 {
+                    // This handle alone would keep the mutex alive, so it is let go at once.
+                    existinMutex.Dispose();
                     if (_effectProcess?.HasExited == false)
                     {
                         _effectProcess?.Kill();

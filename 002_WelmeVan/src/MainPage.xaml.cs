@@ -139,9 +139,11 @@ namespace WelmeVan
 				default:
 					return;
 			}
+			// Set before the end-of-loading event that follows on this thread, so it does not
+			// reveal the failed page.
+			_lasterror = (int)e.ErrorCode;
 			Application.Current.Dispatcher.InvokeAsync(delegate ()
 			{
-				_lasterror = (int)e.ErrorCode;
 				Error.Visibility = Visibility.Collapsed;
 				Loading.Visibility = Visibility.Visible;
 				Browers.Visibility = Visibility.Collapsed;

@@ -137,9 +137,9 @@ namespace WelmeVan
                                         };
                                     }
                                 }
-                                catch
+                                catch (Exception e)
                                 {
-
+                                    LogHelper.LogError(e.Message.ToString());
                                 }
 
                             }
@@ -740,9 +740,9 @@ namespace WelmeVan
                                      }
                                  }
                              }
-                             catch (Exception)
+                             catch (Exception e)
                              {
-
+                                 LogHelper.LogError(e.Message.ToString());
                              }
                          });
 
@@ -831,7 +831,21 @@ namespace WelmeVan
         public static BitmapSource GetThumbnailByPath(string filePath)
         {
             var shell = Microsoft.WindowsAPICodePack.Shell.ShellFile.FromFilePath(filePath);
-            BitmapSource bmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(new System.Drawing.Bitmap(shell.Thumbnail.ExtraLargeBitmap).GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+            BitmapSource bmp;
+            // The picture is copied into the BitmapSource, so the bitmaps and the GDI handle go.
+            using (System.Drawing.Bitmap thumb = shell.Thumbnail.ExtraLargeBitmap)
+            using (System.Drawing.Bitmap copy = new System.Drawing.Bitmap(thumb))
+            {
+                IntPtr hBitmap = copy.GetHbitmap();
+                try
+                {
+                    bmp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, System.Windows.Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    Win32.DeleteObject(hBitmap);
+                }
+            }
             shell.Dispose();
             return bmp;
         }
@@ -938,7 +952,8 @@ namespace WelmeVan
             try
             {
                 LocalWebItem item = new LocalWebItem();
-                if (vExitsWebList.ContainsKey(FileName))
+                // The list's keys are lower case.
+                if (vExitsWebList.ContainsKey(FileName.ToLower()))
                 {
                     if (showError)
                     {
@@ -1519,7 +1534,16 @@ namespace WelmeVan
                         }
                         return;
                     }
-                    File.Delete(downPath);
+                    try
+                    {
+                        File.Delete(downPath);
+                    }
+                    catch
+                    {
+                        // A file still in use is not rewritten; the caller hears of it.
+                        todosth?.Invoke("");
+                        return;
+                    }
                 }
 
                 try

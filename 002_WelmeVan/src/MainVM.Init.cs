@@ -161,7 +161,19 @@ namespace WelmeVan
                             }
 
                             LocalPackageJson package = new LocalPackageJson();
-                            package = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPackageJson>(jsonContent);
+                            try
+                            {
+                                package = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPackageJson>(jsonContent);
+                            }
+                            catch (Exception e)
+                            {
+                                LogHelper.LogError(e.Message.ToString());
+                            }
+                            // An empty or broken package file, or one with no key, is passed over.
+                            if (package == null || string.IsNullOrEmpty(package.sIdentifyKey))
+                            {
+                                continue;
+                            }
 
                             string identifyKey = package.sIdentifyKey;
                             if (vExitsPackageList.ContainsKey(identifyKey))

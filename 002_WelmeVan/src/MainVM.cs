@@ -1064,7 +1064,8 @@ namespace WelmeVan
             sNewUpdataDesc = sNewUpdataDesc.Replace("\\n", "\n");
             if (iUpdataType != 0)
             {
-                sNewUpdataFilePath = AssistTools.Instance.GetAppdataPath("WelmeVan\\Updata\\update_" + sNewVersion + ".exe");
+                // Only the version's last path part names the file, so it stays in the Updata folder.
+                sNewUpdataFilePath = AssistTools.Instance.GetAppdataPath("WelmeVan\\Updata\\update_" + Path.GetFileName(sNewVersion) + ".exe");
                 if (!File.Exists(sNewUpdataFilePath))
                 {
                     string sTempFile = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
@@ -1078,7 +1079,7 @@ namespace WelmeVan
 
         void CheckUpdata()
         {
-            string updataServerUrl = "http://updates.example/updataV1.json";
+            string updataServerUrl = "https://updates.example/updataV1.json";
             Task.Run(() =>
             {
                 try
@@ -1193,94 +1194,124 @@ namespace WelmeVan
                 bUpdataingDownFinish = false;
                 new Thread((obj) =>
                 {
-                    string sTempFile = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
-                    if (!Directory.Exists(sTempFile))
+                    try
                     {
-                        Directory.CreateDirectory(sTempFile);
-                    }
-
-                    if (File.Exists(sNewUpdataFilePath))
-                    {
-                        string inBase = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
-                        if (inBase == sNewUpdataMd5)
+                        string sTempFile = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
+                        if (!Directory.Exists(sTempFile))
                         {
-                            bUpdataing = false;
-                            bUpdataingDownFinish = true;
-
-                            RunUpdataExe();
-
-
-                            return;
+                            Directory.CreateDirectory(sTempFile);
                         }
-                        File.Delete(sNewUpdataFilePath);
-                    }
 
-                    string referUrl = "";
-                    int iPos = sNewUpdataUrl.IndexOf("/", 8);
-                    if (iPos != -1)
-                    {
-                        referUrl = sNewUpdataUrl.Substring(0, iPos);
-                    }
-                    else
-                    {
-                        referUrl = sNewUpdataUrl;
-                    }
-
-                    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sNewUpdataUrl);
-                    request.Method = "Get";
-                    request.Timeout = 500;
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
-                    request.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.2; zh-CN; rv:1.9.2.8) Gecko/20100722 Firefox/3.6.8";
-                    request.Referer = referUrl;
-                    System.Net.WebResponse respone = request.GetResponse();
-                    iDownMax = respone.ContentLength;
-
-                    ThreadPool.QueueUserWorkItem(
-                        new WaitCallback(delegate
+                        if (File.Exists(sNewUpdataFilePath))
                         {
-
-                            Stream stream_response = respone.GetResponseStream();
-                            Stream stream_save = new FileStream(sNewUpdataFilePath, FileMode.Create);
-                            var buffer = new byte[1024];
-                            long total_byte_read = 0;
-                            int cur_byte_read = stream_response.Read(buffer, 0, buffer.Length);
-                            while (cur_byte_read > 0)
-                            {
-                                stream_save.Write(buffer, 0, cur_byte_read);
-                                total_byte_read += cur_byte_read;
-                                iDownCur = total_byte_read;
-                                cur_byte_read = stream_response.Read(buffer, 0, buffer.Length);
-                            }
-
-                            stream_response.Close();
-                            stream_save.Close();
-                            stream_response.Dispose();
-                            stream_save.Dispose();
-
-                            string bTemp = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
-                            if (bTemp == sNewUpdataMd5)
+                            string inBase = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
+                            if (inBase == sNewUpdataMd5)
                             {
                                 bUpdataing = false;
                                 bUpdataingDownFinish = true;
 
                                 RunUpdataExe();
+
+
                                 return;
                             }
-                            else
+                            File.Delete(sNewUpdataFilePath);
+                        }
+
+                        string referUrl = "";
+                        int iPos = sNewUpdataUrl.IndexOf("/", 8);
+                        if (iPos != -1)
+                        {
+                            referUrl = sNewUpdataUrl.Substring(0, iPos);
+                        }
+                        else
+                        {
+                            referUrl = sNewUpdataUrl;
+                        }
+
+                        // The update is an executable: it is only taken over an encrypted connection.
+                        if (!sNewUpdataUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
+                        {
+                            throw new WebException("更新地址不是 https: " + sNewUpdataUrl);
+                        }
+
+                        HttpWebRequest request = (HttpWebRequest)WebRequest.Create(sNewUpdataUrl);
+                        request.Method = "Get";
+                        request.Timeout = 500;
+                        request.ContentType = "application/x-www-form-urlencoded";
+                        request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
+                        request.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.2; zh-CN; rv:1.9.2.8) Gecko/20100722 Firefox/3.6.8";
+                        request.Referer = referUrl;
+                        System.Net.WebResponse respone = request.GetResponse();
+                        iDownMax = respone.ContentLength;
+
+                        ThreadPool.QueueUserWorkItem(
+                            new WaitCallback(delegate
                             {
-                                bUpdataing = false;
-                                bUpdataingDownFinish = false;
-                                Application.Current.Dispatcher.InvokeAsync(() =>
+                                try
                                 {
-                                    MessageBox.Show("下载更新失败.");
 
-                                });
-                            }
-                        }), null
-                    );
+                                    // The response and the file are closed even when the read or the
+                                    // write fails, so the file is not left locked.
+                                    using (respone)
+                                    using (Stream stream_response = respone.GetResponseStream())
+                                    using (Stream stream_save = new FileStream(sNewUpdataFilePath, FileMode.Create))
+                                    {
+                                        var buffer = new byte[1024];
+                                        long total_byte_read = 0;
+                                        int cur_byte_read = stream_response.Read(buffer, 0, buffer.Length);
+                                        while (cur_byte_read > 0)
+                                        {
+                                            stream_save.Write(buffer, 0, cur_byte_read);
+                                            total_byte_read += cur_byte_read;
+                                            iDownCur = total_byte_read;
+                                            cur_byte_read = stream_response.Read(buffer, 0, buffer.Length);
+                                        }
+                                    }
 
+                                    string bTemp = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
+                                    if (bTemp == sNewUpdataMd5)
+                                    {
+                                        bUpdataing = false;
+                                        bUpdataingDownFinish = true;
 
+                                        RunUpdataExe();
+                                        return;
+                                    }
+                                    else
+                                    {
+                                        bUpdataing = false;
+                                        bUpdataingDownFinish = false;
+                                        Application.Current.Dispatcher.InvokeAsync(() =>
+                                        {
+                                            MessageBox.Show("下载更新失败.");
+
+                                        });
+                                    }
+                                }
+                                catch (Exception e)
+                                {
+                                    LogHelper.LogError(e.Message);
+                                    bUpdataing = false;
+                                    bUpdataingDownFinish = false;
+                                    Application.Current.Dispatcher.InvokeAsync(() =>
+                                    {
+                                        MessageBox.Show("下载更新失败.");
+                                    });
+                                }
+                            }), null
+                        );
+                    }
+                    catch (Exception e)
+                    {
+                        LogHelper.LogError(e.Message);
+                        bUpdataing = false;
+                        bUpdataingDownFinish = false;
+                        Application.Current.Dispatcher.InvokeAsync(() =>
+                        {
+                            MessageBox.Show("下载更新失败.");
+                        });
+                    }
                 }) { IsBackground = true }.Start();
             }
             catch (Exception)

@@ -154,6 +154,7 @@ namespace WebEffectModule
         {
             try
             {
+                string srcFile = vm.sLocalPath;
                 if (!CefSharp.Cef.IsInitialized)
                 {
                     var settings = new CefSharp.Wpf.HwndHost.CefSettings();
@@ -161,10 +162,8 @@ namespace WebEffectModule
                     settings.CachePath = Path.Combine(localfolder, "WelmeVan\\webviewCache");
                     settings.CefCommandLineArgs.Add("--disable-gpu-shader-disk-cache");
                     settings.CefCommandLineArgs.Add("autoplay-policy", "no-user-gesture-required");
-                    settings.CefCommandLineArgs.Add("--disable-web-security", "1");
 
                     settings.BackgroundColor = Cef.ColorSetARGB(255, 0, 0, 0);
-                    string srcFile = vm.sLocalPath;
 
                     settings.RegisterScheme(new CefCustomScheme
                     {
@@ -176,9 +175,20 @@ namespace WebEffectModule
                                                     defaultPage: Path.GetFileName(srcFile))
                     });
 
-                    vm.sEffectPath = "localfolder://" + Path.GetFileName(srcFile);
-
                     CefSharp.Cef.Initialize(settings);
+                }
+                else
+                {
+                    // The engine starts once a process; a later effect's folder is served under
+                    // the same scheme from then on.
+                    Cef.GetGlobalRequestContext().RegisterSchemeHandlerFactory("localfolder", Path.GetFileName(srcFile),
+                        new FolderSchemeHandlerFactory(rootFolder: Path.GetDirectoryName(srcFile), hostName: Path.GetFileName(srcFile), defaultPage: Path.GetFileName(srcFile)));
+                }
+                vm.sEffectPath = "localfolder://" + Path.GetFileName(srcFile);
+
+                // Each view has its own browser, made the first time it shows an effect.
+                if (_browers == null)
+                {
                     _browers = new CefSharp.Wpf.HwndHost.ChromiumWebBrowser();
                     _browers.LoadingStateChanged += Browser_LoadingStateChanged;
                     _browers.ConsoleMessage += Browser_ConsoleMessage;
@@ -402,9 +412,11 @@ namespace WebEffectModule
                         break;
                 }
             }
-            catch
+            catch (Exception ex)
             {
-                // ignored
+                _mouseHook.SetShieldMouse(true);
+                System.Windows.MessageBox.Show(ex.ToString());
+                _mouseHook.SetShieldMouse(false);
             }
         }
 
@@ -451,7 +463,8 @@ namespace WebEffectModule
                 sb.Append("([");
                 for (int i = 0; i < args.Length; i++)
                 {
-                    sb.Append(args[i]);
+                    // Script numbers always take a dot, whatever the system's culture.
+                    sb.Append(args[i].ToString(System.Globalization.CultureInfo.InvariantCulture));
                     sb.Append(",");
                 }
                 sb.Remove(sb.Length - 1, 1);
@@ -537,6 +550,10 @@ namespace WebEffectModule
         {
             try
             {
+                // The hook outlives the view, so the handlers added at Loaded go with it.
+                _mouseHook.MouseMove -= OnHookMouseMove;
+                _mouseHook.MouseDown -= OnHookMouseDown;
+                _mouseHook.MouseUp -= OnHookMouseUp;
                 _mouseHook.Stop();
             }
             catch

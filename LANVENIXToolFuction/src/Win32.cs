@@ -67,6 +67,9 @@ namespace LANVENIXToolFuction
         [DllImport("user32.dll")]
         public static extern int IsWindow(IntPtr hWnd);
 
+        [DllImport("gdi32.dll")]
+        public static extern bool DeleteObject(IntPtr hObject);
+
         [DllImport("user32.dll")]
         public static extern bool IsWindowVisible(IntPtr hWnd);
 

@@ -24,6 +24,28 @@ namespace CefSharp
         {
             return (a << 24) | (r << 16) | (g << 8) | b;
         }
+
+        public static IRequestContext GetGlobalRequestContext()
+        {
+            return new RequestContext();
+        }
+    }
+
+    public interface IRequestContext
+    {
+        bool RegisterSchemeHandlerFactory(string schemeName, string domainName, ISchemeHandlerFactory factory);
+    }
+
+    /// <summary>
+    /// The browsers' shared context; with no browser there is nothing to serve, so a scheme
+    /// handler is taken and not used.
+    /// </summary>
+    public class RequestContext : IRequestContext
+    {
+        public bool RegisterSchemeHandlerFactory(string schemeName, string domainName, ISchemeHandlerFactory factory)
+        {
+            return true;
+        }
     }
 
     public class CefSettingsBase
