@@ -24,9 +24,9 @@ namespace WelmeVan.Tests
         /// handles, as the view reads it when loaded.
         /// </summary>
         [Theory]
-        [InlineData("005_MetalBallEffect", "MetalBallEffect_v1.0")]
-        [InlineData("008_TurbulenceTunnelEffect", "TurbulenceTunnelEffect_v1.0")]
-        [InlineData("006_MpvEffectModule", "VideoEffectModule_v1.0")]
+        [InlineData("MetalBallEffect", "MetalBallEffect_v1.0")]
+        [InlineData("TurbulenceTunnelEffect", "TurbulenceTunnelEffect_v1.0")]
+        [InlineData("MpvEffectModule", "VideoEffectModule_v1.0")]
         public void OptionFileHoldsEveryKeyTheEffectHandles(string folder, string effectName)
         {
             string root = Path.Combine(RepoRoot(), folder);
