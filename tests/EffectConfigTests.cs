@@ -10,7 +10,12 @@ namespace WelmeVan.Tests
 {
     public class EffectConfigTests
     {
-        static EffectConfigTests()
+        /// <summary>
+        /// Runs when the test assembly loads, before any test, so no test reads %AppData% while
+        /// it changes.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void UseTestAppData()
         {
             // %AppData% (where option values and designs go) becomes a folder of the test run.
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory().FullName);
