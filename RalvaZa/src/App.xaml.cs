@@ -26,7 +26,7 @@ namespace RalvaZa
                 vm.MonitorIndex = int.Parse(args[3]);
                 vm.MonitorHwnd = new IntPtr(long.Parse(args[4]));
                 vm.WorkWHwnd = new IntPtr(long.Parse(args[5]));
-                vm.ProgramHwnd = new IntPtr(long.Parse(args[6]));
+                vm.ProgmanHwnd = new IntPtr(long.Parse(args[6]));
                 vm.Command = args[7];
             }
             else
@@ -38,7 +38,7 @@ namespace RalvaZa
                 vm.MonitorHwnd = MonitorToolFunction.Instance.GetMonitorHandle(0);
                 DesktopWindowManger.Instance.InitData(true);
                 vm.WorkWHwnd = DesktopWindowManger.Instance.WorkerwHandle;
-                vm.ProgramHwnd = DesktopWindowManger.Instance.ProgmanHandle;
+                vm.ProgmanHwnd = DesktopWindowManger.Instance.ProgmanHandle;
             }
             vm.WorkRect = MonitorToolFunction.Instance.GetMonitorRect(vm.MonitorIndex);
 

@@ -23,7 +23,7 @@ namespace RalvaZa
         public string DebugPluginPath { get; set; } = "";
         public IntPtr MonitorHwnd { get; set; }
         public IntPtr WorkWHwnd { get; set; }
-        public IntPtr ProgramHwnd { get; set; }
+        public IntPtr ProgmanHwnd { get; set; }
         /// <summary>
         /// The monitor's rectangle in screen pixels.
         /// </summary>

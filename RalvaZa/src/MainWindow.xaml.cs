@@ -67,7 +67,7 @@ namespace RalvaZa
         {
             if (_lastWallpaper)
             {
-                LANVENIXToolFuction.AssistTools.Instance.RefreshDesktop();
+                AssistTools.Instance.RefreshDesktop();
             }
             Environment.Exit(0);
         }
@@ -132,13 +132,13 @@ namespace RalvaZa
                 LogHelper.LogError("Win7Reset WorkWHwnd Reset");
                 DesktopWindowManger.Instance.InitData(true);
                 MainVM.Instance.WorkWHwnd = DesktopWindowManger.Instance.WorkerwHandle;
-                MainVM.Instance.ProgramHwnd = DesktopWindowManger.Instance.ProgmanHandle;
-                LogHelper.LogError($"a:{MainVM.Instance.ProgramHwnd} b:{MainVM.Instance.WorkWHwnd}");
+                MainVM.Instance.ProgmanHwnd = DesktopWindowManger.Instance.ProgmanHandle;
+                LogHelper.LogError($"a:{MainVM.Instance.ProgmanHwnd} b:{MainVM.Instance.WorkWHwnd}");
                 AssistTools.Instance.RefreshDesktop();
-                Win32.ShowWindow(MainVM.Instance.WorkWHwnd, 0);
-                Win32.ShowWindowAsync(MainVM.Instance.WorkWHwnd, 0);
-                Win32.SetWindowPos(MainVM.Instance.WorkWHwnd, System.IntPtr.Zero, 0, 0, 0, 0, (int)Win32.SetWindowPosFlags.SWP_HIDEWINDOW);
-                Win32.ShowWindow(MainVM.Instance.ProgramHwnd, 1);
+                Win32.ShowWindow(MainVM.Instance.WorkWHwnd, (int)Win32.WindowShowStyle.Hide);
+                Win32.ShowWindowAsync(MainVM.Instance.WorkWHwnd, (int)Win32.WindowShowStyle.Hide);
+                Win32.SetWindowPos(MainVM.Instance.WorkWHwnd, IntPtr.Zero, 0, 0, 0, 0, (int)Win32.SetWindowPosFlags.SWP_HIDEWINDOW);
+                Win32.ShowWindow(MainVM.Instance.ProgmanHwnd, 1);
             }
         }
 
@@ -147,12 +147,11 @@ namespace RalvaZa
         /// A placement-based version of Win7Reset. While WorkerW is invalid it shortens the timer
         /// to 100 ms and tries again, and it goes back to 800 ms once WorkerW reports hidden.
         /// </summary>
-        public void Win7Reset2()
+        public void Win7ResetByPlacement()
         {
             LogHelper.LogError($"test0 {_dispatcherTimer.Interval.Milliseconds}");
             LogHelper.LogError($"b:{MainVM.Instance.WorkWHwnd}");
-            Win32.WINDOWPLACEMENT wp;
-            wp = new Win32.WINDOWPLACEMENT();
+            Win32.WINDOWPLACEMENT wp = new Win32.WINDOWPLACEMENT();
             // GetWindowPlacement requires Length to be set to the struct size before the call.
             wp.Length = Marshal.SizeOf(wp);
             int iret = Win32.GetWindowPlacement(MainVM.Instance.WorkWHwnd, ref wp);
@@ -180,8 +179,8 @@ namespace RalvaZa
                 LogHelper.LogError("test3 reset");
                 DesktopWindowManger.Instance.InitData(true);
                 MainVM.Instance.WorkWHwnd = DesktopWindowManger.Instance.WorkerwHandle;
-                MainVM.Instance.ProgramHwnd = DesktopWindowManger.Instance.ProgmanHandle;
-                LogHelper.LogError($"a:{MainVM.Instance.ProgramHwnd} b:{MainVM.Instance.WorkWHwnd}");
+                MainVM.Instance.ProgmanHwnd = DesktopWindowManger.Instance.ProgmanHandle;
+                LogHelper.LogError($"a:{MainVM.Instance.ProgmanHwnd} b:{MainVM.Instance.WorkWHwnd}");
 
                 // The window is first shown at 1x1 and then hidden, so the hidden state is applied
                 // to a window that has a size.
@@ -424,13 +423,13 @@ namespace RalvaZa
 
                 IntPtr windowHandle = new WindowInteropHelper(this).EnsureHandle();
                 IntPtr workWHandle = MainVM.Instance.WorkWHwnd;
-                IntPtr programHandle = MainVM.Instance.ProgramHwnd;
+                IntPtr progmanHandle = MainVM.Instance.ProgmanHwnd;
                 IntPtr realParentHandle = IntPtr.Zero;
                 // On Windows 7 the window is attached under Progman and WorkerW is hidden. On
                 // later versions it is attached under WorkerW.
                 if (AssistTools.Instance.IsWin7())
                 {
-                    realParentHandle = programHandle;
+                    realParentHandle = progmanHandle;
                 }
                 else
                 {
@@ -448,7 +447,6 @@ namespace RalvaZa
                 // 3840x2160 at scale 2.0 gives 1920x1080. SetWindowPos takes the pixel size.
                 int childWidth = (int)(workRect.Width / dpi);
                 int childHeight = (int)(workRect.Height / dpi);
-                bool bfulls = workRect.Left == 0 && workRect.Top == 0 ? false : true;
 
                 Width = childWidth;
                 Height = childHeight;
@@ -462,14 +460,14 @@ namespace RalvaZa
                
                 if (AssistTools.Instance.IsWin7())
                 {
-                    Win32.SetParent(windowHandle, programHandle);
-                    Win32.ShowWindow(workWHandle, 0);
+                    Win32.SetParent(windowHandle, progmanHandle);
+                    Win32.ShowWindow(workWHandle, (int)Win32.WindowShowStyle.Hide);
                 }
                 else
                 {
                     // The window is hidden before it is re-parented so it does not flash at its
                     // old position under the new parent.
-                    Win32.ShowWindow(windowHandle, 0);
+                    Win32.ShowWindow(windowHandle, (int)Win32.WindowShowStyle.Hide);
                     Win32.SetParent(windowHandle, workWHandle);
                 }
                  IntPtr oldWindowLong = Win32.GetWindowLong(windowHandle, (int)Win32.GWL.GWL_EXSTYLE);
@@ -478,7 +476,7 @@ namespace RalvaZa
                 Win32.SetWindowLong(windowHandle, (int)Win32.GWL.GWL_EXSTYLE, new IntPtr(oldWindowLong.ToInt32() | (int)Win32.WS_EX.WS_EX_NOACTIVATE));
                 // SWP_NOZORDER means the HWND_BOTTOM argument is ignored; only position and size
                 // are applied.
-                Win32.SetWindowPos(windowHandle, (IntPtr)(Win32.SpecialWindowHandles.HWND_BOTTOM), point.X, point.Y, (int)workRect.Width, (int)workRect.Height, (int)(Win32.SetWindowPosFlags.SWP_NOACTIVATE | Win32.SetWindowPosFlags.SWP_NOZORDER));
+                Win32.SetWindowPos(windowHandle, (IntPtr)Win32.SpecialWindowHandles.HWND_BOTTOM, point.X, point.Y, (int)workRect.Width, (int)workRect.Height, (int)(Win32.SetWindowPosFlags.SWP_NOACTIVATE | Win32.SetWindowPosFlags.SWP_NOZORDER));
                 Show();
                 // The full-screen polling starts only once the window sits behind the desktop, so
                 // in debug window mode the effect is never paused automatically.
@@ -612,7 +610,7 @@ namespace RalvaZa
 
         private void snapShotClicked(object sender, EventArgs e)
         {
-            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             // The snapshot tool gets the effect DLL path and the output image path as two separate
             // arguments, so paths with spaces stay whole.
             string tempPath = $"{path}\\WelmeVan\\SnapShot\\shot.jpg";
@@ -621,7 +619,7 @@ namespace RalvaZa
             {
                 FileName = AppDomain.CurrentDomain.BaseDirectory + "\\RenlevexEffectShot.exe",
                 UseShellExecute = false,
-                ArgumentList = { _lastEffectPath ?? "", tempPath ?? "" }
+                ArgumentList = { _lastEffectPath ?? "", tempPath }
             });
         }
 
@@ -739,6 +737,6 @@ namespace RalvaZa
     class PluginInfo
     {
         public FrameworkElement ctrl;
-        public EffectPlugItem obj;
+        public EffectPlugItem item;
     }
 }

@@ -40,7 +40,7 @@ namespace RalvaZa
 
         public void InsertPlugin(string key, FrameworkElement view, EffectPlugItem item)
         {
-            _plugins[key] = new PluginInfo() { ctrl = view, obj = item };
+            _plugins[key] = new PluginInfo() { ctrl = view, item = item };
             _host.Children.Add(view);
             Notify(key, "init", new Dictionary<string, object>() { { "dpi", _dpi.ToString(System.Globalization.CultureInfo.InvariantCulture) } });
         }
@@ -110,7 +110,7 @@ namespace RalvaZa
             Dictionary<string, object> d = more ?? new Dictionary<string, object>();
             d["guid"] = MainVM.Instance.Guid;
             d["command"] = command;
-            plugin.obj?.notifyMethod?.Invoke(null, new object[] { d });
+            plugin.item?.notifyMethod?.Invoke(null, new object[] { d });
         }
     }
 }
