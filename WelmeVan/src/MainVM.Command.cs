@@ -59,7 +59,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -85,7 +85,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -103,21 +103,20 @@ namespace WelmeVan
                     {
                         if (obj != null && obj is LocalVideoItem)
                         {
-                            LocalVideoItem package = obj as LocalVideoItem;
-                            if (package.iId == 0)
+                            LocalVideoItem video = obj as LocalVideoItem;
+                            if (video.iId == 0)
                             {
                                 try
                                 {
-                                    OpenFileDialog openFileDialog1 = new OpenFileDialog();
-                                    openFileDialog1.Multiselect = true;
-                                    openFileDialog1.Filter = @"(视频文件)|*.mp4;*.mkv";
-                                    if (DialogResult.OK == openFileDialog1.ShowDialog())
+                                    OpenFileDialog openFileDialog = new OpenFileDialog();
+                                    openFileDialog.Multiselect = true;
+                                    openFileDialog.Filter = @"(视频文件)|*.mp4;*.mkv";
+                                    if (DialogResult.OK == openFileDialog.ShowDialog())
                                     {
-                                        string[] vRes = openFileDialog1.FileNames;
+                                        string[] vRes = openFileDialog.FileNames;
                                         foreach (string keyFile in vRes)
                                         {
-                                            string key = keyFile;
-                                            key = key.ToLower();
+                                            string key = keyFile.ToLower();
                                             if (!vExitsVideoList.ContainsKey(key))
                                             {
                                                 try
@@ -130,7 +129,7 @@ namespace WelmeVan
                                                 }
                                                 catch (Exception e)
                                                 {
-                                                    LogHelper.LogError(e.Message.ToString());
+                                                    LogHelper.LogError(e.Message);
                                                 }
                                             }
 
@@ -139,20 +138,20 @@ namespace WelmeVan
                                 }
                                 catch (Exception e)
                                 {
-                                    LogHelper.LogError(e.Message.ToString());
+                                    LogHelper.LogError(e.Message);
                                 }
 
                             }
                             else
                             {
                                 // 运行特效
-                                curMonitorEffectSetting.RunVideo(package);
+                                curMonitorEffectSetting.RunVideo(video);
                             }
                         }
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -174,16 +173,16 @@ namespace WelmeVan
                     {
                         if (obj != null && obj is LocalWebItem)
                         {
-                            LocalWebItem package = obj as LocalWebItem;
-                            if (package.iId == 0)
+                            LocalWebItem web = obj as LocalWebItem;
+                            if (web.iId == 0)
                             {
                                 try
                                 {
-                                    OpenFileDialog openFileDialog1 = new OpenFileDialog();
-                                    openFileDialog1.Filter = @"(JSON文件)|*.json;";
-                                    if (DialogResult.OK == openFileDialog1.ShowDialog())
+                                    OpenFileDialog openFileDialog = new OpenFileDialog();
+                                    openFileDialog.Filter = @"(JSON文件)|*.json;";
+                                    if (DialogResult.OK == openFileDialog.ShowDialog())
                                     {
-                                        string sFileFullPath = openFileDialog1.FileName;
+                                        string sFileFullPath = openFileDialog.FileName;
                                         LocalWebItem item = LoadWebFile(sFileFullPath, true);
                                         if (item != null)
                                         {
@@ -197,7 +196,7 @@ namespace WelmeVan
                                                 }
                                                 catch (Exception e)
                                                 {
-                                                    LogHelper.LogError(e.Message.ToString());
+                                                    LogHelper.LogError(e.Message);
                                                 }
                                             }
                                         }
@@ -207,20 +206,20 @@ namespace WelmeVan
                                 catch (Exception e)
                                 {
                                     MessageBox.Show("打开网页错误错误.");
-                                    LogHelper.LogError(e.Message.ToString());
+                                    LogHelper.LogError(e.Message);
 
                                 }
                             }
                             else
                             {
-                                curMonitorEffectSetting.RunWebSit(package);
+                                curMonitorEffectSetting.RunWebSit(web);
                             }
                         }
 
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -241,13 +240,13 @@ namespace WelmeVan
                     {
                         if (obj != null && obj is LocalDesignItem)
                         {
-                            LocalDesignItem package = obj as LocalDesignItem;
-                            curMonitorEffectSetting.RunDesign(package);
+                            LocalDesignItem design = obj as LocalDesignItem;
+                            curMonitorEffectSetting.RunDesign(design);
                         }
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -272,7 +271,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -295,7 +294,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -332,7 +331,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -356,7 +355,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -382,7 +381,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -408,7 +407,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -432,7 +431,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -458,7 +457,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -515,7 +514,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -532,7 +531,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
 
         }
@@ -548,7 +547,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
 
         }
@@ -633,7 +632,7 @@ namespace WelmeVan
 
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -653,7 +652,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -673,7 +672,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return null;
         }
@@ -682,10 +681,6 @@ namespace WelmeVan
         {
             try
             {
-                TaskbarInfo taskInfo = new TaskbarInfo();
-                taskInfo.taskbarColor = taskSelectColor;
-                taskInfo.bTransTaskbar = bOpenTransTaskbar;
-                taskInfo.bTaskbarBlur = bUserTaskbarBlur;
                 MainSettingMgr.Instance.SaveConfig();
                 MainSettingMgr.Instance.SaveEffectInfo(vLocalPackageList);
                 MainSettingMgr.Instance.SavePluginInfo(vLocalPluginList);
@@ -708,7 +703,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
 
             }
 
@@ -742,7 +737,7 @@ namespace WelmeVan
                              }
                              catch (Exception e)
                              {
-                                 LogHelper.LogError(e.Message.ToString());
+                                 LogHelper.LogError(e.Message);
                              }
                          });
 
@@ -761,7 +756,7 @@ namespace WelmeVan
                 {
                     return "";
                 }
-                string key = new string(filePath.ToLower());
+                string key = filePath.ToLower();
                 key = QuameNix.Tools.StringTools.GetStringMD5(ref key).ToLower();
                 return AssistTools.Instance.GetAppdataPath("") + "\\WelmeVan\\videoThumb\\" + key + ".png";
             }
@@ -777,11 +772,11 @@ namespace WelmeVan
             {
                 if (File.Exists(md5Path))
                 {
-                    BitmapImage _cPic = ConvImage(md5Path, 330);
-                    if (_cPic != null)
+                    BitmapImage thumb = ConvImage(md5Path, 330);
+                    if (thumb != null)
                     {
-                        _cPic.Freeze();
-                        return _cPic;
+                        thumb.Freeze();
+                        return thumb;
                     }
                 }
             }
@@ -791,19 +786,19 @@ namespace WelmeVan
             string sVideoPath = filePath.ToLower();
             if (File.Exists(sVideoPath))
             {
-                string key = new string(sVideoPath);
+                string key = sVideoPath;
                 key = QuameNix.Tools.StringTools.GetStringMD5(ref key).ToLower();
                 string pngPath = AssistTools.Instance.GetAppdataPath("") + "\\WelmeVan\\videoThumb\\";
                 string path = pngPath + key + ".png";
                 md5Path = path;
                 if (File.Exists(path))
                 {
-                    BitmapImage _cPic2 = ConvImage(path, 330);
+                    BitmapImage thumb = ConvImage(path, 330);
 
-                    if (_cPic2 != null)
+                    if (thumb != null)
                     {
-                        _cPic2.Freeze();
-                        return _cPic2;
+                        thumb.Freeze();
+                        return thumb;
                     }
                 }
                 if (!Directory.Exists(pngPath))
@@ -951,7 +946,6 @@ namespace WelmeVan
         {
             try
             {
-                LocalWebItem item = new LocalWebItem();
                 // The list's keys are lower case.
                 if (vExitsWebList.ContainsKey(FileName.ToLower()))
                 {
@@ -977,7 +971,7 @@ namespace WelmeVan
                     jsContent = sr.ReadToEnd();
                 }
 
-                item = JsonSerializer.Deserialize<LocalWebItem>(jsContent);
+                LocalWebItem item = JsonSerializer.Deserialize<LocalWebItem>(jsContent);
                 if (item == null)
                 {
                     if (showError)
@@ -995,9 +989,9 @@ namespace WelmeVan
                     return null;
                 }
 
-                string sFileExt = Path.GetFileName(FileName).ToLower();
+                string sJsonName = Path.GetFileName(FileName).ToLower();
 
-                if (sFileExt == "livelyinfo.json")
+                if (sJsonName == "livelyinfo.json")
                 {
                     // livelyinfo
                     if (string.IsNullOrEmpty(item.ConfigFileName))
@@ -1010,7 +1004,7 @@ namespace WelmeVan
                     }
                 }
 
-                if (sFileExt == "effectinfo.json")
+                if (sJsonName == "effectinfo.json")
                 {
                     if (string.IsNullOrEmpty(item.ConfigFileName))
                     {
@@ -1046,7 +1040,7 @@ namespace WelmeVan
             catch (Exception e)
             {
                 MessageBox.Show("打开网页错误错误.");
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return null;
         }
@@ -1066,7 +1060,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -1103,7 +1097,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1134,7 +1128,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -1162,7 +1156,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
         public void ShowAboutWindow()
@@ -1189,7 +1183,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -1208,7 +1202,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1229,7 +1223,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1250,7 +1244,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1277,7 +1271,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1298,7 +1292,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1322,7 +1316,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1346,7 +1340,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1370,7 +1364,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -1390,10 +1384,6 @@ namespace WelmeVan
 
         public void SaveLastConfig()
         {
-            TaskbarInfo taskInfo = new TaskbarInfo();
-            taskInfo.taskbarColor = taskSelectColor;
-            taskInfo.bTransTaskbar = bOpenTransTaskbar;
-            taskInfo.bTaskbarBlur = bUserTaskbarBlur;
             MainSettingMgr.Instance.SaveConfig();
             if (vLocalPackageList.Count > 3)
             {
@@ -1469,7 +1459,7 @@ namespace WelmeVan
             }
         }
 
-        public async void DownloadCCImage(string key, Action<string> todosth = null, bool reWrite = false)
+        public async void DownloadCCImage(string key, Action<string> onDownloaded = null, bool reWrite = false)
         {
             await Task.Factory.StartNew(() =>
             {
@@ -1503,16 +1493,16 @@ namespace WelmeVan
                         LibCurlService.Instance.HttpDownFile(sPicMax, 60, sPicName);
                     }
 
-                    if (todosth != null)
+                    if (onDownloaded != null)
                     {
-                        todosth(sPicName);
+                        onDownloaded(sPicName);
                     }
                     iCurDownloadCount -= 1;
                     iCurDownloadCount = Math.Max(iCurDownloadCount, 0);
                 }
                 catch
                 {
-                    todosth?.Invoke("");
+                    onDownloaded?.Invoke("");
                     iCurDownloadCount -= 1;
                     iCurDownloadCount = Math.Max(iCurDownloadCount, 0);
                 }
@@ -1520,7 +1510,7 @@ namespace WelmeVan
             }, System.Threading.CancellationToken.None, TaskCreationOptions.None, DownImageTask.Value);
         }
 
-        public async void DownloadImage(string url, string downPath, Action<string> todosth = null, bool reWrite = false)
+        public async void DownloadImage(string url, string downPath, Action<string> onDownloaded = null, bool reWrite = false)
         {
             await Task.Factory.StartNew(() =>
             {
@@ -1528,9 +1518,9 @@ namespace WelmeVan
                 {
                     if (!reWrite)
                     {
-                        if (todosth != null)
+                        if (onDownloaded != null)
                         {
-                            todosth(downPath);
+                            onDownloaded(downPath);
                         }
                         return;
                     }
@@ -1541,7 +1531,7 @@ namespace WelmeVan
                     catch
                     {
                         // A file still in use is not rewritten; the caller hears of it.
-                        todosth?.Invoke("");
+                        onDownloaded?.Invoke("");
                         return;
                     }
                 }
@@ -1555,16 +1545,16 @@ namespace WelmeVan
                     }
                     iCurDownloadCount += 1;
                     LibCurlService.Instance.HttpDownFile(url, 60, downPath);
-                    if (todosth != null)
+                    if (onDownloaded != null)
                     {
-                        todosth(downPath);
+                        onDownloaded(downPath);
                     }
                     iCurDownloadCount -= 1;
                     iCurDownloadCount = Math.Max(iCurDownloadCount, 0);
                 }
                 catch
                 {
-                    todosth?.Invoke("");
+                    onDownloaded?.Invoke("");
                     iCurDownloadCount -= 1;
                     iCurDownloadCount = Math.Max(iCurDownloadCount, 0);
                 }

@@ -79,7 +79,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 });
             }
@@ -113,7 +113,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -167,7 +167,7 @@ namespace WelmeVan
                             }
                             catch (Exception e)
                             {
-                                LogHelper.LogError(e.Message.ToString());
+                                LogHelper.LogError(e.Message);
                             }
                             // An empty or broken package file, or one with no key, is passed over.
                             if (package == null || string.IsNullOrEmpty(package.sIdentifyKey))
@@ -208,7 +208,7 @@ namespace WelmeVan
                             }
                             catch (Exception e)
                             {
-                                LogHelper.LogError(e.Message.ToString());
+                                LogHelper.LogError(e.Message);
                             }
                         }
 
@@ -218,7 +218,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return vTmpLocalPackageList;
 
@@ -331,7 +331,7 @@ namespace WelmeVan
                                 }
                                 catch (Exception e)
                                 {
-                                    LogHelper.LogError(e.Message.ToString());
+                                    LogHelper.LogError(e.Message);
                                 }
                             }
                         }
@@ -340,7 +340,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return vTempLocalDesignList;
         }
@@ -442,7 +442,7 @@ namespace WelmeVan
                             }
                             catch (Exception e)
                             {
-                                LogHelper.LogError(e.Message.ToString());
+                                LogHelper.LogError(e.Message);
                             }
                         }
 
@@ -452,7 +452,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return vTempLocalPluginList;
         }
@@ -495,7 +495,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return vVideoItem;
         }
@@ -566,7 +566,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return vWebItem;
         }
@@ -697,7 +697,7 @@ namespace WelmeVan
             iPluginIndepType = MainSettingMgr.Instance.GetPluginIndepType();
 
             //临时文件位置
-            sTempFolder = MainSettingMgr.Instance.GetTeamFolder();
+            sTempFolder = MainSettingMgr.Instance.GetTempFolder();
             iImgLibSelIndex = MainSettingMgr.Instance.GetImgLibSelIndex();
 
         }
@@ -721,7 +721,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -766,7 +766,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 });
 
@@ -774,7 +774,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -840,7 +840,7 @@ namespace WelmeVan
                         }
                         catch (Exception e)
                         {
-                            LogHelper.LogError(e.Message.ToString());
+                            LogHelper.LogError(e.Message);
                         }
 
                     });
@@ -849,7 +849,7 @@ namespace WelmeVan
                 }
                 catch (Exception e)
                 {
-                    LogHelper.LogError(e.Message.ToString());
+                    LogHelper.LogError(e.Message);
                 }
 
                 string sPlayListPath = AssistTools.Instance.GetAppdataPath("WelmeVan\\PlayList");
@@ -870,7 +870,7 @@ namespace WelmeVan
                         }
                         catch (Exception e)
                         {
-                            LogHelper.LogError(e.Message.ToString());
+                            LogHelper.LogError(e.Message);
                         }
                     });
                 }
@@ -974,7 +974,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
 
 
@@ -1094,7 +1094,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
 
         }
@@ -1110,7 +1110,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -1145,7 +1145,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
     }

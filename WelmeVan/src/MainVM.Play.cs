@@ -69,7 +69,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
 
                     }
                 }));
@@ -114,7 +114,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
 
         }
@@ -133,7 +133,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return -1;
         }
@@ -152,7 +152,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
             return -1;
         }
@@ -179,7 +179,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -205,7 +205,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -239,7 +239,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -270,7 +270,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -282,7 +282,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -294,7 +294,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -321,7 +321,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -342,7 +342,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }
@@ -367,7 +367,7 @@ namespace WelmeVan
                     }
                     catch (Exception e)
                     {
-                        LogHelper.LogError(e.Message.ToString());
+                        LogHelper.LogError(e.Message);
                     }
                 }));
             }

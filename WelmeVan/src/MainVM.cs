@@ -1068,10 +1068,10 @@ namespace WelmeVan
                 sNewUpdataFilePath = AssistTools.Instance.GetAppdataPath("WelmeVan\\Updata\\update_" + Path.GetFileName(sNewVersion) + ".exe");
                 if (!File.Exists(sNewUpdataFilePath))
                 {
-                    string sTempFile = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
-                    if (Directory.Exists(sTempFile))
+                    string sUpdataDir = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
+                    if (Directory.Exists(sUpdataDir))
                     {
-                        Directory.Delete(sTempFile, true);
+                        Directory.Delete(sUpdataDir, true);
                     }
                 }
             }
@@ -1092,8 +1092,7 @@ namespace WelmeVan
                         return;
                     }
 
-                    UpdataInfo upInfo = new UpdataInfo();
-                    upInfo = JsonSerializer.Deserialize<UpdataInfo>(httpResult);
+                    UpdataInfo upInfo = JsonSerializer.Deserialize<UpdataInfo>(httpResult);
 
                     fNewVersion = GetVersion(upInfo.version);
                     if (fNewVersion > fVersion)
@@ -1124,7 +1123,7 @@ namespace WelmeVan
                 }
                 catch (Exception e)
                 {
-                    LogHelper.LogError(e.Message.ToString());
+                    LogHelper.LogError(e.Message);
                 }
 
 
@@ -1196,16 +1195,16 @@ namespace WelmeVan
                 {
                     try
                     {
-                        string sTempFile = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
-                        if (!Directory.Exists(sTempFile))
+                        string sUpdataDir = System.IO.Path.GetDirectoryName(sNewUpdataFilePath);
+                        if (!Directory.Exists(sUpdataDir))
                         {
-                            Directory.CreateDirectory(sTempFile);
+                            Directory.CreateDirectory(sUpdataDir);
                         }
 
                         if (File.Exists(sNewUpdataFilePath))
                         {
-                            string inBase = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
-                            if (inBase == sNewUpdataMd5)
+                            string sFileMd5 = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
+                            if (sFileMd5 == sNewUpdataMd5)
                             {
                                 bUpdataing = false;
                                 bUpdataingDownFinish = true;
@@ -1242,8 +1241,8 @@ namespace WelmeVan
                         request.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
                         request.UserAgent = "Mozilla/5.0 (Windows; U; Windows NT 5.2; zh-CN; rv:1.9.2.8) Gecko/20100722 Firefox/3.6.8";
                         request.Referer = referUrl;
-                        System.Net.WebResponse respone = request.GetResponse();
-                        iDownMax = respone.ContentLength;
+                        System.Net.WebResponse response = request.GetResponse();
+                        iDownMax = response.ContentLength;
 
                         ThreadPool.QueueUserWorkItem(
                             new WaitCallback(delegate
@@ -1253,8 +1252,8 @@ namespace WelmeVan
 
                                     // The response and the file are closed even when the read or the
                                     // write fails, so the file is not left locked.
-                                    using (respone)
-                                    using (Stream stream_response = respone.GetResponseStream())
+                                    using (response)
+                                    using (Stream stream_response = response.GetResponseStream())
                                     using (Stream stream_save = new FileStream(sNewUpdataFilePath, FileMode.Create))
                                     {
                                         var buffer = new byte[1024];
@@ -1269,8 +1268,8 @@ namespace WelmeVan
                                         }
                                     }
 
-                                    string bTemp = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
-                                    if (bTemp == sNewUpdataMd5)
+                                    string sFileMd5 = AssistTools.Instance.GetFileMd5(sNewUpdataFilePath);
+                                    if (sFileMd5 == sNewUpdataMd5)
                                     {
                                         bUpdataing = false;
                                         bUpdataingDownFinish = true;
@@ -1331,10 +1330,6 @@ namespace WelmeVan
             {
                 MessageBox.Show("即将退出进程并更新");
 
-                TaskbarInfo taskInfo = new TaskbarInfo();
-                taskInfo.taskbarColor = taskSelectColor;
-                taskInfo.bTransTaskbar = bOpenTransTaskbar;
-                taskInfo.bTaskbarBlur = bUserTaskbarBlur;
                 MainSettingMgr.Instance.SaveConfig();
                 MainSettingMgr.Instance.SaveEffectInfo(vLocalPackageList);
                 MainSettingMgr.Instance.SavePluginInfo(vLocalPluginList);
@@ -1383,7 +1378,7 @@ namespace WelmeVan
 
 
 
-                    string sTempFile = System.IO.Path.GetDirectoryName(key);
+                    string sDesignDir = System.IO.Path.GetDirectoryName(key);
                     if (File.Exists(key))
                     {
                         if (vExitsPackageList.ContainsKey(refreshDesign.sEffectName))
@@ -1395,12 +1390,12 @@ namespace WelmeVan
                             item.authorEmail = refreshDesign.email;
                             item.sName = refreshDesign.sName;
                             item.sDesc = refreshDesign.sDesc;
-                            item.sConfigPath = sTempFile + @"\" + refreshDesign.sConfigFile;
+                            item.sConfigPath = sDesignDir + @"\" + refreshDesign.sConfigFile;
                             item.sConfigPath = item.sConfigPath.ToLower();
                             item.sEffectName = refreshDesign.sEffectName;
                             item.sModelParh = vExitsPackageList[refreshDesign.sEffectName].GetPackageDllPath().ToLower();
                             item.lCreateTime = refreshDesign.lCreatTime;
-                            item.sThumbFile = sTempFile + @"\" + refreshDesign.sThumbFile;
+                            item.sThumbFile = sDesignDir + @"\" + refreshDesign.sThumbFile;
                             item.sDesignRatio = refreshDesign.sDesignRatio;
                             vLocalDesignList.Add(item);
                             vExitsDesignPath.Add(item.designPath, item);
@@ -1412,16 +1407,12 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
         public void Reset()
         {
-            TaskbarInfo taskInfo = new TaskbarInfo();
-            taskInfo.taskbarColor = taskSelectColor;
-            taskInfo.bTransTaskbar = bOpenTransTaskbar;
-            taskInfo.bTaskbarBlur = bUserTaskbarBlur;
             MainSettingMgr.Instance.SaveConfig();
 
             Dictionary<int, bool> vRecoverDatas = new Dictionary<int, bool>();
@@ -1487,7 +1478,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
     }

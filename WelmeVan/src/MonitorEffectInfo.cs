@@ -318,7 +318,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
 
         }
@@ -463,7 +463,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -545,7 +545,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
 
@@ -734,7 +734,7 @@ namespace WelmeVan
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
 
             }
 

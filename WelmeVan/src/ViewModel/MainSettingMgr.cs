@@ -76,7 +76,7 @@ namespace WelmeVan.ViewModel
         private string _sWebConfigPath;
         private string _sLocalEffectPath;
         private string _sLocalDesginPath;
-        private string _tPluginConfigPath;
+        private string _sPluginConfigPath;
 
         private string _sLocalPlayListCfgPath;
         private string _sPlayListDir;
@@ -108,7 +108,7 @@ namespace WelmeVan.ViewModel
                 _sConfigPath = Path.Combine(sAppData, "WelmeVan\\Setting\\config.json");
                 _sVideoConfigPath = Path.Combine(sAppData, "WelmeVan\\Setting\\videoList.json");
                 _sWebConfigPath = Path.Combine(sAppData, "WelmeVan\\Setting\\webList.json");
-                _tPluginConfigPath = Path.Combine(sAppData, "WelmeVan\\Setting\\pluginList.json");
+                _sPluginConfigPath = Path.Combine(sAppData, "WelmeVan\\Setting\\pluginList.json");
                 _sLocalDesginPath = Path.Combine(sAppData, "WelmeVan\\Setting\\design.json");
                 //播放列表
                 _sPlayListDir = Path.Combine(sAppData, "WelmeVan\\PlayList\\");
@@ -129,7 +129,7 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
                 //列表部分
                 try
@@ -146,16 +146,16 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
 
                 // 获取本地Plugin列表
                 try
                 {
-                    if (File.Exists(_tPluginConfigPath))
+                    if (File.Exists(_sPluginConfigPath))
                     {
                         string sJson = "";
-                        using (StreamReader r = new StreamReader(_tPluginConfigPath))
+                        using (StreamReader r = new StreamReader(_sPluginConfigPath))
                         {
                             sJson = r.ReadToEnd();
                         }
@@ -165,17 +165,13 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
 
                 try
                 {
                     if (File.Exists(_sLocalDesginPath))
                     {
-                        if (!File.Exists(_sLocalDesginPath))
-                        {
-                            return;
-                        }
                         string sJson = "";
                         using (StreamReader r = new StreamReader(_sLocalDesginPath))
                         {
@@ -186,16 +182,12 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
                 try
                 {
                     if (File.Exists(_sVideoConfigPath))
                     {
-                        if (!File.Exists(_sVideoConfigPath))
-                        {
-                            return;
-                        }
                         string sJson = "";
                         using (StreamReader r = new StreamReader(_sVideoConfigPath))
                         {
@@ -207,17 +199,13 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
                 // Web库数据
                 try
                 {
                     if (File.Exists(_sWebConfigPath))
                     {
-                        if (!File.Exists(_sWebConfigPath))
-                        {
-                            return;
-                        }
                         string sJson = "";
                         using (StreamReader r = new StreamReader(_sWebConfigPath))
                         {
@@ -228,16 +216,12 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
                 try
                 {
                     if (File.Exists(_sLocalPlayListCfgPath))
                     {
-                        if (!File.Exists(_sLocalPlayListCfgPath))
-                        {
-                            return;
-                        }
                         string sJson = "";
                         using (StreamReader r = new StreamReader(_sLocalPlayListCfgPath))
                         {
@@ -248,12 +232,12 @@ namespace WelmeVan.ViewModel
                 }
                 catch (Exception e1)
                 {
-                    LogHelper.LogError(e1.Message.ToString());
+                    LogHelper.LogError(e1.Message);
                 }
             }
             catch (Exception e)
             {
-                LogHelper.LogError(e.Message.ToString());
+                LogHelper.LogError(e.Message);
             }
         }
         /// <summary>
@@ -315,7 +299,7 @@ namespace WelmeVan.ViewModel
         /// Fills an empty temp folder with the default and keeps it in memory only. It reaches disk
         /// with the next SaveConfig.
         /// </summary>
-        public string GetTeamFolder()
+        public string GetTempFolder()
         {
             Init();
             if (string.IsNullOrEmpty(_tMainSetting.sTempFolder))
@@ -407,7 +391,7 @@ namespace WelmeVan.ViewModel
                     }
                 }
                 _tPluginListConfig.vPluginList = vTemItem;
-                string folderPath = Path.GetDirectoryName(_tPluginConfigPath);
+                string folderPath = Path.GetDirectoryName(_sPluginConfigPath);
                 if (!Directory.Exists(folderPath))
                 {
                     Directory.CreateDirectory(folderPath);
@@ -416,7 +400,7 @@ namespace WelmeVan.ViewModel
                 var options = new JsonSerializerOptions { WriteIndented = true };
                 string jsonString = JsonSerializer.Serialize(_tPluginListConfig, options);
 
-                using (StreamWriter outputFile = File.CreateText(_tPluginConfigPath))
+                using (StreamWriter outputFile = File.CreateText(_sPluginConfigPath))
                 {
                     outputFile.Write(jsonString);
                     outputFile.Flush();
@@ -478,8 +462,6 @@ namespace WelmeVan.ViewModel
                     bTransTaskbar = MainVM.Instance.bOpenTransTaskbar,
                     bTaskbarBlur = MainVM.Instance.bUserTaskbarBlur
                 };
-                int iExitStyle = MainVM.Instance.iExitStyle;
-
                 List<MonitorEffectInfo> _vList = new List<MonitorEffectInfo>();
                 foreach (var kv in vList)
                 {
@@ -534,7 +516,7 @@ namespace WelmeVan.ViewModel
                     {
                         // The list is typed as LocalVideoBase. System.Text.Json on 3.1 serializes
                         // by declared type, so only base-class properties reach the file.
-                        vTemItem.Add((LocalVideoBase)item);
+                        vTemItem.Add(item);
                     }
                 }
                 _tVideoConfig.vVideoList = vTemItem;
@@ -555,7 +537,7 @@ namespace WelmeVan.ViewModel
             }
             catch (Exception e1)
             {
-                LogHelper.LogError(e1.Message.ToString());
+                LogHelper.LogError(e1.Message);
             }
         }
         //保存Web类型壁纸信息
@@ -594,7 +576,7 @@ namespace WelmeVan.ViewModel
             }
             catch (Exception e1)
             {
-                LogHelper.LogError(e1.Message.ToString());
+                LogHelper.LogError(e1.Message);
             }
         }
 
@@ -635,7 +617,7 @@ namespace WelmeVan.ViewModel
             }
             catch (Exception e1)
             {
-                LogHelper.LogError(e1.Message.ToString());
+                LogHelper.LogError(e1.Message);
             }
             return "";
         }
@@ -650,7 +632,6 @@ namespace WelmeVan.ViewModel
             {
                 if (File.Exists(path))
                 {
-                    ObservableCollection<LocalPlayListItem> vlist = new ObservableCollection<LocalPlayListItem>();
                     string sJson = "";
                     using (StreamReader r = new StreamReader(path))
                     {
@@ -674,7 +655,7 @@ namespace WelmeVan.ViewModel
             }
             catch (Exception e1)
             {
-                LogHelper.LogError(e1.Message.ToString());
+                LogHelper.LogError(e1.Message);
             }
             return null;
         }
