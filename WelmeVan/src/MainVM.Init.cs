@@ -97,8 +97,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(inPackage.GetPackageDllPath().ToLower()))
                         {
-                            LocalPackageItem item = new LocalPackageItem();
-                            item = inPackage;
+                            LocalPackageItem item = inPackage;
                             item.sPackagePath = item.sPackagePath.ToLower();
                             item.iId = iEffectId++;
                             vExitsPackageList.Add(item.sIdentifyKey, item);
@@ -154,10 +153,10 @@ namespace WelmeVan
                             string jsonContent = "";
                             using (FileStream fsRead = new FileStream(sPackageJsonFile, FileMode.Open, FileAccess.Read))
                             {
-                                byte[] fsRead2 = new byte[(int)fsRead.Length];
-                                fsRead.Read(fsRead2, 0, ((int)fsRead.Length));
+                                byte[] bytes = new byte[(int)fsRead.Length];
+                                fsRead.Read(bytes, 0, ((int)fsRead.Length));
                                 fsRead.Close();
-                                jsonContent = Encoding.Default.GetString(fsRead2);
+                                jsonContent = Encoding.Default.GetString(bytes);
                             }
 
                             LocalPackageJson package = new LocalPackageJson();
@@ -273,8 +272,8 @@ namespace WelmeVan
 
                     foreach (string file in vFiles)
                     {
-                        string rFile = file.ToLower() + @"\design.cfg";
-                        if (vExitsDesignPath.ContainsKey(rFile))
+                        string sDesignFile = file.ToLower() + @"\design.cfg";
+                        if (vExitsDesignPath.ContainsKey(sDesignFile))
                         {
                             continue;
                         }
@@ -285,46 +284,45 @@ namespace WelmeVan
                             continue;
                         }
 
-                        if (!File.Exists(rFile))
+                        if (!File.Exists(sDesignFile))
                         {
                             continue;
                         }
                         else
                         {
                             string jsonContent = "";
-                            using (FileStream fsRead = new FileStream(rFile, FileMode.Open, FileAccess.Read))
+                            using (FileStream fsRead = new FileStream(sDesignFile, FileMode.Open, FileAccess.Read))
                             {
-                                byte[] fsRead2 = new byte[(int)fsRead.Length];
-                                fsRead.Read(fsRead2, 0, ((int)fsRead.Length));
+                                byte[] bytes = new byte[(int)fsRead.Length];
+                                fsRead.Read(bytes, 0, ((int)fsRead.Length));
                                 fsRead.Close();
-                                jsonContent = Encoding.Default.GetString(fsRead2);
+                                jsonContent = Encoding.Default.GetString(bytes);
                             }
 
-                            EffectDesignJson rSconfig = new EffectDesignJson();
-                            rSconfig = Newtonsoft.Json.JsonConvert.DeserializeObject<EffectDesignJson>(jsonContent);
+                            EffectDesignJson design = Newtonsoft.Json.JsonConvert.DeserializeObject<EffectDesignJson>(jsonContent);
 
-                            if (rSconfig.sEffectName == "DefaultPluginModule_v1.0")
+                            if (design.sEffectName == "DefaultPluginModule_v1.0")
                             {
-                                rSconfig.sEffectName = "DefaultEffectModule_v1.0";
+                                design.sEffectName = "DefaultEffectModule_v1.0";
                             }
-                            if (vExitsPackageList.ContainsKey(rSconfig.sEffectName))
+                            if (vExitsPackageList.ContainsKey(design.sEffectName))
                             {
                                 try
                                 {
                                     LocalDesignItem item = new LocalDesignItem();
                                     item.iId = iDesignId++;
-                                    item.designPath = rFile.ToLower();
-                                    item.author = rSconfig.author;
-                                    item.authorEmail = rSconfig.email;
-                                    item.sName = rSconfig.sName;
-                                    item.sDesc = rSconfig.sDesc;
-                                    item.sConfigPath = file + @"\" + rSconfig.sConfigFile;
+                                    item.designPath = sDesignFile.ToLower();
+                                    item.author = design.author;
+                                    item.authorEmail = design.email;
+                                    item.sName = design.sName;
+                                    item.sDesc = design.sDesc;
+                                    item.sConfigPath = file + @"\" + design.sConfigFile;
                                     item.sConfigPath = item.sConfigPath.ToLower();
-                                    item.sEffectName = rSconfig.sEffectName;
-                                    item.sModelParh = vExitsPackageList[rSconfig.sEffectName].GetPackageDllPath().ToLower();
-                                    item.lCreateTime = rSconfig.lCreatTime;
-                                    item.sThumbFile = file + @"\" + rSconfig.sThumbFile;
-                                    item.sDesignRatio = rSconfig.sDesignRatio;
+                                    item.sEffectName = design.sEffectName;
+                                    item.sModelParh = vExitsPackageList[design.sEffectName].GetPackageDllPath().ToLower();
+                                    item.lCreateTime = design.lCreatTime;
+                                    item.sThumbFile = file + @"\" + design.sThumbFile;
+                                    item.sDesignRatio = design.sDesignRatio;
                                     vTempLocalDesignList.Add(item);
                                     vExitsDesignPath.Add(item.designPath, item);
 
@@ -359,8 +357,7 @@ namespace WelmeVan
                     {
                         if (File.Exists(inPlugin.GetPackageDllPath().ToLower()))
                         {
-                            LocalPluginItem item = new LocalPluginItem();
-                            item = inPlugin;
+                            LocalPluginItem item = inPlugin;
                             item.sPackagePath = item.sPackagePath.ToLower();
                             item.iId = iPluginId++;
                             vExitsPluginList.Add(item.sIdentifyKey, item);
@@ -399,14 +396,13 @@ namespace WelmeVan
                             string jsonContent = "";
                             using (FileStream fsRead = new FileStream(sPackageJsonFile, FileMode.Open, FileAccess.Read))
                             {
-                                byte[] fsRead2 = new byte[(int)fsRead.Length];
-                                fsRead.Read(fsRead2, 0, ((int)fsRead.Length));
+                                byte[] bytes = new byte[(int)fsRead.Length];
+                                fsRead.Read(bytes, 0, ((int)fsRead.Length));
                                 fsRead.Close();
-                                jsonContent = Encoding.Default.GetString(fsRead2);
+                                jsonContent = Encoding.Default.GetString(bytes);
                             }
 
-                            LocalPluginJson plugin = new LocalPluginJson();
-                            plugin = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPluginJson>(jsonContent);
+                            LocalPluginJson plugin = Newtonsoft.Json.JsonConvert.DeserializeObject<LocalPluginJson>(jsonContent);
 
                             string identifyKey = plugin.sIdentifyKey;
                             if (vExitsPluginList.ContainsKey(identifyKey))
@@ -531,17 +527,17 @@ namespace WelmeVan
 
                     foreach (string file in vFiles)
                     {
-                        string fileKey = @file.ToLower();
-                        string jsonFilePath = fileKey + @"\livelyinfo.json";
-                        string jsonFilePath2 = fileKey + @"\effectinfo.json";
-                        if (vExitsWebList.ContainsKey(jsonFilePath) || vExitsWebList.ContainsKey(jsonFilePath2))
+                        string fileKey = file.ToLower();
+                        string livelyInfoPath = fileKey + @"\livelyinfo.json";
+                        string effectInfoPath = fileKey + @"\effectinfo.json";
+                        if (vExitsWebList.ContainsKey(livelyInfoPath) || vExitsWebList.ContainsKey(effectInfoPath))
                         {
                             continue;
                         }
 
-                        if (!vExitsWebList.ContainsKey(jsonFilePath) && File.Exists(jsonFilePath))
+                        if (!vExitsWebList.ContainsKey(livelyInfoPath) && File.Exists(livelyInfoPath))
                         {
-                            LocalWebItem item = LoadWebFile(jsonFilePath);
+                            LocalWebItem item = LoadWebFile(livelyInfoPath);
                             if (item != null)
                             {
                                 item.iId = (int)iWebId++;
@@ -550,9 +546,9 @@ namespace WelmeVan
                             }
                             continue;
                         }
-                        if (!vExitsWebList.ContainsKey(jsonFilePath2) && File.Exists(jsonFilePath2))
+                        if (!vExitsWebList.ContainsKey(effectInfoPath) && File.Exists(effectInfoPath))
                         {
-                            LocalWebItem item = LoadWebFile(jsonFilePath2);
+                            LocalWebItem item = LoadWebFile(effectInfoPath);
                             if (item != null)
                             {
                                 item.iId = (int)iWebId++;
@@ -670,18 +666,18 @@ namespace WelmeVan
             }
         }
 
-        int _iImgLibSelIndexx = 0;
+        int _iImgLibSelIndex = 0;
         public int iImgLibSelIndex
         {
             get
             {
-                return _iImgLibSelIndexx;
+                return _iImgLibSelIndex;
             }
             set
             {
                 // 设置值
 
-                Set(() => iImgLibSelIndex, ref _iImgLibSelIndexx, value);
+                Set(() => iImgLibSelIndex, ref _iImgLibSelIndex, value);
                 if (iTabIndex == 6)
                 {
                     wallpaperWebSite?.RefreshImgLib();
@@ -705,16 +701,16 @@ namespace WelmeVan
         /// <summary>
         /// 加载任务栏配置
         /// </summary>
-        void LoadTasBarConfig()
+        void LoadTaskbarConfig()
         {
             try
             {
-                TaskbarInfo tasbarInfo = MainSettingMgr.Instance.GetTaskBarTrans();
-                if (tasbarInfo != null)
+                TaskbarInfo taskbarInfo = MainSettingMgr.Instance.GetTaskBarTrans();
+                if (taskbarInfo != null)
                 {
-                    bOpenTransTaskbar = tasbarInfo.bTransTaskbar;
-                    bUserTaskbarBlur = tasbarInfo.bTaskbarBlur;
-                    taskSelectColor = tasbarInfo.taskbarColor;
+                    bOpenTransTaskbar = taskbarInfo.bTransTaskbar;
+                    bUserTaskbarBlur = taskbarInfo.bTaskbarBlur;
+                    taskSelectColor = taskbarInfo.taskbarColor;
 
                 }
                 RefreshTaskBarEffect(false);
@@ -791,7 +787,7 @@ namespace WelmeVan
 
                     List<LocalPackageItem> tmpLocalPackageList = ScanLocalEffect();
                     LoadExitStyle();
-                    LoadTasBarConfig();
+                    LoadTaskbarConfig();
                     LoadLastMonitorEffect();
                     List<LocalVideoItem> tmpVideoList = LoadVideoEffect();
 
@@ -862,10 +858,10 @@ namespace WelmeVan
                             string[] vFiles = Directory.GetFiles(sPlayListPath, "*.pls");
                             foreach (var file in vFiles)
                             {
-                                PlayListFile n = new PlayListFile();
-                                n.Name = System.IO.Path.GetFileNameWithoutExtension(file);
-                                n.FilePath = file.ToLower();
-                                vLocalPlayListFile.Add(n);
+                                PlayListFile playList = new PlayListFile();
+                                playList.Name = System.IO.Path.GetFileNameWithoutExtension(file);
+                                playList.FilePath = file.ToLower();
+                                vLocalPlayListFile.Add(playList);
                             }
                         }
                         catch (Exception e)
@@ -952,18 +948,18 @@ namespace WelmeVan
                 vLocalWebList.Add(_defaultWebSite);
 
 
-                LocalPluginItem _graphicsPlugin = new LocalPluginItem();
-                _graphicsPlugin.iId = iPluginId++;
-                _graphicsPlugin.iResourceType = 0;
-                _graphicsPlugin.sIdentifyKey = "DefaultPluginModule_v1.0";
-                _graphicsPlugin.sName = "时间插件";
-                _graphicsPlugin.sDesc = "显示当前日期时间";
-                _graphicsPlugin.sThumbPicPath = "pack://application:,,,/WelmeVan;Component/Resources/ui/DefaultPlugin.jpg";
-                _graphicsPlugin.iOverheadLevel = 1;
-                _graphicsPlugin.sModelName = "DefaultPluginModule.dll";
-                _graphicsPlugin.sPackagePath = AppDomain.CurrentDomain.BaseDirectory;
-                vExitsPluginList.Add(_graphicsPlugin.sIdentifyKey, _graphicsPlugin);
-                vLocalPluginList.Add(_graphicsPlugin);
+                LocalPluginItem _defaultPluginItem = new LocalPluginItem();
+                _defaultPluginItem.iId = iPluginId++;
+                _defaultPluginItem.iResourceType = 0;
+                _defaultPluginItem.sIdentifyKey = "DefaultPluginModule_v1.0";
+                _defaultPluginItem.sName = "时间插件";
+                _defaultPluginItem.sDesc = "显示当前日期时间";
+                _defaultPluginItem.sThumbPicPath = "pack://application:,,,/WelmeVan;Component/Resources/ui/DefaultPlugin.jpg";
+                _defaultPluginItem.iOverheadLevel = 1;
+                _defaultPluginItem.sModelName = "DefaultPluginModule.dll";
+                _defaultPluginItem.sPackagePath = AppDomain.CurrentDomain.BaseDirectory;
+                vExitsPluginList.Add(_defaultPluginItem.sIdentifyKey, _defaultPluginItem);
+                vLocalPluginList.Add(_defaultPluginItem);
 
                 #endregion
 
