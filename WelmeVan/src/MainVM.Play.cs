@@ -99,10 +99,10 @@ namespace WelmeVan
             {
                 return;
             }
-            PlayListFile n = new PlayListFile();
-            n.Name = name;
-            n.FilePath = sPath;
-            vLocalPlayListFile.Add(n);
+            PlayListFile playList = new PlayListFile();
+            playList.Name = name;
+            playList.FilePath = sPath;
+            vLocalPlayListFile.Add(playList);
         }
 
         public void DeletePlayListFile(PlayListFile item)

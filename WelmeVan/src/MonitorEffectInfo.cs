@@ -656,17 +656,16 @@ namespace WelmeVan
                 MainVM.Instance.bHavePluginInfo = false;
                 if (Directory.Exists(pluginDir))//查看是否包含设计好的插件信息
                 {
-                    string pluginIndexorPath = pluginDir + "\\pluginList.cfg";
-                    if (File.Exists(pluginIndexorPath))//配置文件，里面是包含的插件数量和插件路径信息
+                    string pluginListPath = pluginDir + "\\pluginList.cfg";
+                    if (File.Exists(pluginListPath))//配置文件，里面是包含的插件数量和插件路径信息
                     {
                         MainVM.Instance.bHavePluginInfo = true;
                         var jsonStr = "";
-                        using (StreamReader sr = new StreamReader(pluginIndexorPath))
+                        using (StreamReader sr = new StreamReader(pluginListPath))
                         {
                             jsonStr = sr.ReadToEnd();
                         }
-                        List<PluginLoadInfo> plugins = new();
-                        plugins = JsonSerializer.Deserialize<List<PluginLoadInfo>>(jsonStr);
+                        List<PluginLoadInfo> plugins = JsonSerializer.Deserialize<List<PluginLoadInfo>>(jsonStr);
 
                         // Every local plugin is set off first and then the listed ones take their
                         // saved state, so a plugin missing from pluginList.cfg ends up off.
@@ -990,15 +989,15 @@ namespace WelmeVan
         {
             try
             {
-                int temp = 0;
+                int iLeftSec = 0;
                 // The span in minutes becomes milliseconds: 1 hour 30 minutes is 90 × 60 × 1000 =
-                // 5,400,000 ms. A zero result means the span has not elapsed yet, and temp is
+                // 5,400,000 ms. A zero result means the span has not elapsed yet, and iLeftSec is
                 // shown as the seconds left. A nonzero result is stored as the new start tick, and
                 // the next item is played.
-                ulong curTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)(GetCurSwitchSpan() * 60 * 1000), ref temp);
+                ulong curTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)(GetCurSwitchSpan() * 60 * 1000), ref iLeftSec);
                 if (curTick == 0)
                 {
-                    iAutoSwitchLeftSec = temp;
+                    iAutoSwitchLeftSec = iLeftSec;
                     return;
                 }
                 iAutoSwitchLeftSec = GetCurSwitchSpan() * 60;
