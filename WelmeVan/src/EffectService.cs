@@ -156,16 +156,16 @@ namespace WelmeVan
                 return;
             }
             _tryRuning = true;
-            Mutex existinMutex = default;
+            Mutex existingMutex = default;
             int tryCount = 0;
             while (tryCount < 3)
             {
                 // The mutex is named by guid, so each monitor's renderer is checked on its own.
-                bool isOpend = Mutex.TryOpenExisting($"____MUTEX_RalvaZa_EXE_NAMEPIPE_{_guid}__", out existinMutex);
-                if (isOpend)
+                bool isOpened = Mutex.TryOpenExisting($"____MUTEX_RalvaZa_EXE_NAMEPIPE_{_guid}__", out existingMutex);
+                if (isOpened)
                 {
                     // This handle alone would keep the mutex alive, so it is let go at once.
-                    existinMutex.Dispose();
+                    existingMutex.Dispose();
                     if (_effectProcess?.HasExited == false)
                     {
                         _effectProcess?.Kill();
@@ -246,7 +246,7 @@ namespace WelmeVan
                     {
                         // Pipe name is "HYWalpper" followed by the guid; the renderer receives the
                         // same guid as its second argument.
-                        m_effectPipeServer = new NamedPipeServer<byte[]>($"{"HYWalpper"}{_guid}");
+                        m_effectPipeServer = new NamedPipeServer<byte[]>($"HYWalpper{_guid}");
                         m_effectPipeServer.ClientConnected += EffectPipeServer_ClientConnected;
                         m_effectPipeServer.ClientDisconnected += EffectPipeServer_ClientDisconnected;
                         m_effectPipeServer.ClientMessage += EffectPipeServer_ClientMessage;
@@ -326,8 +326,8 @@ namespace WelmeVan
                         break;
                     case PrimaryPackType.RefreshDesign:
                         {
-                            RefreshDesignProtocol refeshData = WupHelper.ByteToResp<RefreshDesignProtocol>(pckResp.vData.ToArray());
-                            MainVM.Instance?.RefreshDesign(refeshData);
+                            RefreshDesignProtocol refreshData = WupHelper.ByteToResp<RefreshDesignProtocol>(pckResp.vData.ToArray());
+                            MainVM.Instance?.RefreshDesign(refreshData);
                         }
                         break;
                 }
@@ -345,11 +345,11 @@ namespace WelmeVan
         {
             try
             {
-                ReserveProtocol hellpPck = new ReserveProtocol();
+                ReserveProtocol reservePck = new ReserveProtocol();
                 PrimaryProtocol primaryPck = new PrimaryProtocol();
                 primaryPck.iUrl = (int)packType;
-                primaryPck.sSecPck = hellpPck.GetType().ToString();
-                primaryPck.vData = WupHelper.RespToBytes(hellpPck).ToList();
+                primaryPck.sSecPck = reservePck.GetType().ToString();
+                primaryPck.vData = WupHelper.RespToBytes(reservePck).ToList();
                 m_pipeConnection?.PushMessage(WupHelper.RespToBytes(primaryPck));
             }
             catch
