@@ -32,10 +32,10 @@ namespace WelmeVan
     {
         #region property
 
-        private long _iId = new long();
+        private long _iId = 0;
         public long iId { get => _iId; set => Set(nameof(iId), ref _iId, value); }
 
-        private int _iResourceType = new int();
+        private int _iResourceType = 0;
         /// <summary>
         /// 0:内置 1：用户资源
         /// </summary>

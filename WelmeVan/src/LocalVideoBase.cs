@@ -8,7 +8,7 @@ namespace WelmeVan
     {
         #region property
 
-        private long _iId = new long();
+        private long _iId = 0;
         public long iId { get => _iId; set => Set(nameof(iId), ref _iId, value); }
 
       

@@ -14,7 +14,7 @@ namespace WelmeVan
         /// <summary>
         /// This id is an int, while the other item types use long.
         /// </summary>
-        private int _iId = new int();
+        private int _iId = 0;
         public int iId { get => _iId; set => Set(nameof(iId), ref _iId, value); }
 
         private string _ThumbnailPath = "";

@@ -180,7 +180,7 @@ namespace WelmeVan
 
 		private void WebToolBar_MouseLeave(object sender, MouseEventArgs e)
 		{
-			WebToolBar.Opacity = 0.3; ;
+			WebToolBar.Opacity = 0.3;
 		}
 
 		private void refresh_Click(object sender, RoutedEventArgs e)

@@ -20,18 +20,18 @@ namespace WelmeVan
             InitializeComponent();
             // The container style is built in code so every ListBoxItem gets the drag handlers and
             // AllowDrop; without AllowDrop the items never raise Drop.
-            Style style_1 = new Style(typeof(ListBoxItem));
-            style_1.Setters.Add(new Setter(ListBoxItem.AllowDropProperty, true));
-            style_1.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonDownEvent,
+            Style itemStyle = new Style(typeof(ListBoxItem));
+            itemStyle.Setters.Add(new Setter(ListBoxItem.AllowDropProperty, true));
+            itemStyle.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonDownEvent,
                 new MouseButtonEventHandler(s_PreviewMouseLeftButtonDown)));
-            style_1.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseMoveEvent,
+            itemStyle.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseMoveEvent,
                 new MouseEventHandler(s_PreviewMouseMoveEvent)));
-            style_1.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonUpEvent,
+            itemStyle.Setters.Add(new EventSetter(ListBoxItem.PreviewMouseLeftButtonUpEvent,
                 new MouseButtonEventHandler(s_PreviewMouseLeftButtonUp)));
-            style_1.Setters.Add(new EventSetter(ListBoxItem.DropEvent,
-                new DragEventHandler(listbox1_Drop)));
+            itemStyle.Setters.Add(new EventSetter(ListBoxItem.DropEvent,
+                new DragEventHandler(playListItem_Drop)));
 
-            playListBox.ItemContainerStyle = style_1;
+            playListBox.ItemContainerStyle = itemStyle;
             _keyDownTimer.Elapsed += OnKeyDownTimer;
         }
 
@@ -46,8 +46,8 @@ namespace WelmeVan
                 // The flag is cleared before DoDragDrop so one press starts at most one drag;
                 // DoDragDrop does not return until the drop ends.
                 _isDown = false;
-                // The dragged data is the item's DataContext, which listbox1_Drop reads back as a
-                // LocalPlayListItem.
+                // The dragged data is the item's DataContext, which playListItem_Drop reads back as
+                // a LocalPlayListItem.
                 DragDrop.DoDragDrop(item, item.DataContext, DragDropEffects.Move);
             }
         }
@@ -68,7 +68,7 @@ namespace WelmeVan
                 _isDown = false;
             }
         }
-        void listbox1_Drop(object sender, DragEventArgs e)
+        void playListItem_Drop(object sender, DragEventArgs e)
         {
             _isDown = false;
             //移动的数据
@@ -82,33 +82,34 @@ namespace WelmeVan
             if (_move_data == null || _place_data == null)
                 return;
             //得到索引
-            var k = playListBox.Items.IndexOf(_move_data);
-            var n = playListBox.Items.IndexOf(_place_data);
+            var moveIndex = playListBox.Items.IndexOf(_move_data);
+            var placeIndex = playListBox.Items.IndexOf(_place_data);
 
             // Dropping an item on itself changes nothing.
-            if (k == n)
+            if (moveIndex == placeIndex)
                 return;
 
             //移位置
-            if (k < n)
+            if (moveIndex < placeIndex)
             {
-                // Inserting before removing keeps index k valid, because n + 1 is greater than k.
-                // With k = 1 and n = 3, the copy goes in at 4, and removing index 1 leaves the
-                // item at 3, where the target was.
-                MainVM.Instance.curMonitorEffectSetting.vPlayList.Insert(n + 1, _move_data);
-                MainVM.Instance.curMonitorEffectSetting.vPlayList.RemoveAt(k);
+                // Inserting before removing keeps moveIndex valid, because placeIndex + 1 is greater
+                // than moveIndex. With moveIndex = 1 and placeIndex = 3, the copy goes in at 4, and
+                // removing index 1 leaves the item at 3, where the target was.
+                MainVM.Instance.curMonitorEffectSetting.vPlayList.Insert(placeIndex + 1, _move_data);
+                MainVM.Instance.curMonitorEffectSetting.vPlayList.RemoveAt(moveIndex);
             }
             else
             {
-                // Inserting at n pushes the original entry from k to k + 1. With k = 3 and n = 1,
-                // the copy lands at 1 and the old entry is removed from 4.
-                int kk = k + 1;
+                // Inserting at placeIndex pushes the original entry from moveIndex to moveIndex + 1.
+                // With moveIndex = 3 and placeIndex = 1, the copy lands at 1 and the old entry is
+                // removed from 4.
+                int movedIndex = moveIndex + 1;
 
                 //保持数量
-                if (MainVM.Instance.curMonitorEffectSetting.vPlayList.Count + 1 > kk)
+                if (MainVM.Instance.curMonitorEffectSetting.vPlayList.Count + 1 > movedIndex)
                 {
-                    MainVM.Instance.curMonitorEffectSetting.vPlayList.Insert(n, _move_data);
-                    MainVM.Instance.curMonitorEffectSetting.vPlayList.RemoveAt(kk);
+                    MainVM.Instance.curMonitorEffectSetting.vPlayList.Insert(placeIndex, _move_data);
+                    MainVM.Instance.curMonitorEffectSetting.vPlayList.RemoveAt(movedIndex);
                     return;
                 }
             }

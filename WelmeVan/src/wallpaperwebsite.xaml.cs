@@ -193,13 +193,13 @@ namespace WelmeVan
                 //https://wallpaperscraft.com/wallpaper/crown_bokeh_bubbles_background_gold_black_117402_2560x1080
                 // https://images.wallpaperscraft.com/image/single/crown_bokeh_bubbles_background_gold_black_117402_1280x720.jpg
 
-                string strSrc1 = "wallhaven.cc/w/";                
-                int idx = str.IndexOf(strSrc1, StringComparison.CurrentCultureIgnoreCase);
+                string wallhavenSrc = "wallhaven.cc/w/";                
+                int idx = str.IndexOf(wallhavenSrc, StringComparison.CurrentCultureIgnoreCase);
                 if (idx != -1)
                 {
                     // Name is everything after "wallhaven.cc/w/", query string included, e.g.
                     // ".../w/abc" gives "abc".
-                    string Name = str.Substring(idx + strSrc1.Length );
+                    string Name = str.Substring(idx + wallhavenSrc.Length );
 
 
                     MainVM.Instance.DownloadCCImage(Name, (string str)=> {
