@@ -37,8 +37,8 @@ namespace WelmeVan
 		{
 			// The template is bound to vMonitorList, so each button's DataContext is one
 			// MonitorItem.
-			var selectline = ((sender as System.Windows.Controls.RadioButton)).DataContext as MonitorItem;
-			MainVM.Instance.SelectMoitorByName(selectline.sMonitorName, false);
+			var monitor = (sender as System.Windows.Controls.RadioButton).DataContext as MonitorItem;
+			MainVM.Instance.SelectMoitorByName(monitor.sMonitorName, false);
 			MonitorPopup.IsOpen = false;
 		}
 

@@ -114,14 +114,14 @@ namespace WelmeVan.TaskbarTool
                 // so the same colour must end up there as 0xCC332211.
                 TaskbarTool.TT.Options.Settings.MainTaskbarStyle.GradientColor = this.transColor.ToString();
                 // Blur maps to 3, plain transparency to 2, and 0 means off.
-                TaskbarTool.TT.Options.Settings.MainTaskbarStyle.AccentState = bUserBlur ? (byte)3 : (byte)2;
+                TaskbarTool.TT.Options.Settings.MainTaskbarStyle.AccentState = (byte)(bUserBlur ? AccentState.ACCENT_ENABLE_BLURBEHIND : AccentState.ACCENT_ENABLE_TRANSPARENTGRADIENT);
                 Taskbars.UpdateAllSettings();
             }
             else
             {
-                if (TaskbarTool.TT.Options.Settings.MainTaskbarStyle.AccentState != 0)
+                if (TaskbarTool.TT.Options.Settings.MainTaskbarStyle.AccentState != (byte)AccentState.ACCENT_DISABLED)
                 {
-                    TaskbarTool.TT.Options.Settings.MainTaskbarStyle.AccentState = 0;
+                    TaskbarTool.TT.Options.Settings.MainTaskbarStyle.AccentState = (byte)AccentState.ACCENT_DISABLED;
                     Taskbars.UpdateAllSettings();
                 }
             }
