@@ -16,7 +16,7 @@ namespace CydeRel
         /// </summary>
         public event Action<string, EffectDesign> actRefreshDesign;
 
-        public void RefhreshDesign(string designPath, EffectDesign design)
+        public void RefreshDesign(string designPath, EffectDesign design)
         {
             actRefreshDesign?.Invoke(designPath, design);
         }

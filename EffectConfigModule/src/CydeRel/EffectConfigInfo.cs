@@ -258,14 +258,14 @@ namespace CydeRel
             try
             {
 
-                int timespan = 0;
-                ulong lastTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)effectAutoSwitchSpan * 60000ul, ref timespan);
-                // A zero result means the interval has not yet elapsed, and timespan holds the
+                int leftSec = 0;
+                ulong lastTick = TimeHelp.CheckIntervalLeft(_curTick, (ulong)effectAutoSwitchSpan * 60000ul, ref leftSec);
+                // A zero result means the interval has not yet elapsed, and leftSec holds the
                 // seconds remaining for display.
                 if (lastTick == 0)
                 {
                     //没有到达切换间隔
-                    effectAutoSwitchLeftSec = timespan;
+                    effectAutoSwitchLeftSec = leftSec;
                     return;
                 }
                 //到达切换间隔
@@ -317,15 +317,15 @@ namespace CydeRel
                 path = path.ToLower();
                 if (!GetExitsConfig(path))
                 {
-                    EffectConfigFileInfo fieInfo = new EffectConfigFileInfo();
+                    EffectConfigFileInfo fileInfo = new EffectConfigFileInfo();
                     // Each entry gets its own inner id, which SelectConfigPath and DeleteConfig
                     // use instead of the list position.
-                    fieInfo.index = AssistHelp.GetInnerCfgIndex();
-                    fieInfo.fullPath = path;
-                    fieInfo.fileName = Path.GetFileName(path);
+                    fileInfo.index = AssistHelp.GetInnerCfgIndex();
+                    fileInfo.fullPath = path;
+                    fileInfo.fileName = Path.GetFileName(path);
                     DateTime time = File.GetLastWriteTime(path);
-                    fieInfo.dateTime = time.ToString("yyMMdd-HH:mm:ss");
-                    configFileItems.Add(fieInfo);
+                    fileInfo.dateTime = time.ToString("yyMMdd-HH:mm:ss");
+                    configFileItems.Add(fileInfo);
                 }
             }
             catch
@@ -363,15 +363,13 @@ namespace CydeRel
         /// </summary>
         public bool DeleteConfig(uint innerId)
         {
-            int findIndex = -1;
             for (int i = 0; i < configFileItems.Count; i++)
             {
                 if (configFileItems[i].index == innerId)
                 {
 
                     File.Delete(configFileItems[i].fullPath);
-                    findIndex = i;
-                    configFileItems.RemoveAt(findIndex);
+                    configFileItems.RemoveAt(i);
                     return true;
                 }
             }

@@ -113,9 +113,9 @@ namespace CydeRel
         /// Returns the design folder for the given name, creating it first if needed so later
         /// copies and writes into it succeed.
         /// </summary>
-        public static string GetDesignPath(string desginName)
+        public static string GetDesignPath(string designName)
         {
-            var designPath = PathHelp.GetDesignPath(desginName);
+            var designPath = PathHelp.GetDesignPath(designName);
             if (!Directory.Exists(designPath))
             {
                 Directory.CreateDirectory(designPath);
@@ -183,7 +183,7 @@ namespace CydeRel
                                 // A folder-select value is an absolute file path; the design
                                 // stores only the file name and keeps its own copy, so the design
                                 // still works once moved.
-                                if (item.typeIndex == (int)(EffectType.FolderSelect))
+                                if (item.typeIndex == (int)EffectType.FolderSelect)
                                 {
                                     string selFile = item.GetValue();
                                     string fileCopy = "";
@@ -258,7 +258,7 @@ namespace CydeRel
 
                         // Listeners are notified only after both files are written, with the path
                         // of design.cfg.
-                        EffectConfigEvent.Instance.RefhreshDesign(savePath, design);
+                        EffectConfigEvent.Instance.RefreshDesign(savePath, design);
                     }
                 }
                 catch (Exception ex)
@@ -327,28 +327,28 @@ namespace CydeRel
                         switch (configItem.type)
                         {
                             case "list":
-                                configItem.typeIndex = (int)(EffectType.List);
+                                configItem.typeIndex = (int)EffectType.List;
                                 configItem.listItem.separator = item.Value.GetProperty("separator").ToString();
                                 configItem.listItem.SetValue(value);
                                 break;
                             case "title":
-                                configItem.typeIndex = (int)(EffectType.Title);
+                                configItem.typeIndex = (int)EffectType.Title;
                                 break;
                             case "split":
-                                configItem.typeIndex = (int)(EffectType.Split);
+                                configItem.typeIndex = (int)EffectType.Split;
                                 break;
                             case "checkbox":
-                                configItem.typeIndex = (int)(EffectType.CheckBox);
+                                configItem.typeIndex = (int)EffectType.CheckBox;
                                 // bool.Parse accepts only "True" or "False", ignoring case;
                                 // anything else drops this option.
                                 configItem.checkboxItem.value = bool.Parse(value);
                                 break;
                             case "color":
-                                configItem.typeIndex = (int)(EffectType.Color);
+                                configItem.typeIndex = (int)EffectType.Color;
                                 configItem.colorItem.value = value;
                                 break;
                             case "slider":
-                                configItem.typeIndex = (int)(EffectType.Slider);
+                                configItem.typeIndex = (int)EffectType.Slider;
                                 // The min, max and tick properties must be integer-valued; a
                                 // decimal such as "0.5" throws and drops the option.
                                 configItem.sliderItem.min = int.Parse(item.Value.GetProperty("min").ToString());
@@ -357,7 +357,7 @@ namespace CydeRel
                                 configItem.sliderItem.value = int.Parse(value);
                                 break;
                             case "dropdown":
-                                configItem.typeIndex = (int)(EffectType.Dropdown);
+                                configItem.typeIndex = (int)EffectType.Dropdown;
                                 // The value is an index into the items list that follows, not the
                                 // item text.
                                 configItem.dropdownItem.value = int.Parse(value);
@@ -369,7 +369,7 @@ namespace CydeRel
                                 }                                
                                 break;
                             case "folderDropdown":
-                                configItem.typeIndex = (int)(EffectType.FolderDropdown);
+                                configItem.typeIndex = (int)EffectType.FolderDropdown;
                                 configItem.folderItem.filter = item.Value.GetProperty("filter").ToString();
                                 configItem.folderItem.folder = item.Value.GetProperty("folder").ToString();
                                 configItem.folderItem.value = value;
@@ -383,20 +383,20 @@ namespace CydeRel
                                     {
                                         if (Directory.Exists(configItem.folderItem.path))
                                         {
-                                            foreach (var items in Directory.GetFiles(configItem.folderItem.path))
+                                            foreach (var file in Directory.GetFiles(configItem.folderItem.path))
                                             {
                                                 if (string.IsNullOrEmpty(configItem.folderItem.filter))
-                                                    configItem.folderItem.items.Add(Path.GetFileName(items));
+                                                    configItem.folderItem.items.Add(Path.GetFileName(file));
                                                 else
                                                 {
                                                     // Each entry of the filter is matched whole,
                                                     // in any letter case, so "*.png;*.jpg" accepts
                                                     // "a.PNG" but not "a.pn" or a file with no
                                                     // extension.
-                                                    string ext = "*" +Path.GetExtension(items);
+                                                    string ext = "*" +Path.GetExtension(file);
                                                     if (Array.Exists(configItem.folderItem.filter.Split(';'), f => string.Equals(f.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
                                                     {
-                                                        configItem.folderItem.items.Add(Path.GetFileName(items));
+                                                        configItem.folderItem.items.Add(Path.GetFileName(file));
 
                                                     }
 
@@ -410,16 +410,16 @@ namespace CydeRel
                                 );
                                 break;
                             case "folderSelect":
-                                configItem.typeIndex = (int)(EffectType.FolderSelect);
+                                configItem.typeIndex = (int)EffectType.FolderSelect;
                                 configItem.folderSelItem.value = value;
                                 break; 
                             case "font":
-                                configItem.typeIndex = (int)(EffectType.Font);
+                                configItem.typeIndex = (int)EffectType.Font;
                                 configItem.fontItem.value = value;
                                 break;
                             // Unknown types become type index 0 and show their value as a label.
                             default:
-                                configItem.typeIndex = 0;
+                                configItem.typeIndex = (int)EffectType.Label;
                                 configItem.labelItem.value = value;
                                 break;
                         }
@@ -491,34 +491,34 @@ namespace CydeRel
                         switch (configItem.type)
                         {
                             case "list":
-                                configItem.typeIndex = (int)(EffectType.List);
+                                configItem.typeIndex = (int)EffectType.List;
                                 configItem.listItem.separator = item.Value.GetProperty("separator").ToString();
                                 configItem.listItem.SetValue(value);
                                 break;
 
                             case "title":
-                                configItem.typeIndex = (int)(EffectType.Title);
+                                configItem.typeIndex = (int)EffectType.Title;
                                 break;
                             case "split":
-                                configItem.typeIndex = (int)(EffectType.Split);
+                                configItem.typeIndex = (int)EffectType.Split;
                                 break;
                             case "checkbox":
-                                configItem.typeIndex = (int)(EffectType.CheckBox);
+                                configItem.typeIndex = (int)EffectType.CheckBox;
                                 configItem.checkboxItem.value = bool.Parse(value);
                                 break;
                             case "color":
-                                configItem.typeIndex = (int)(EffectType.Color);
+                                configItem.typeIndex = (int)EffectType.Color;
                                 configItem.colorItem.value = value;
                                 break;
                             case "slider":
-                                configItem.typeIndex = (int)(EffectType.Slider);
+                                configItem.typeIndex = (int)EffectType.Slider;
                                 configItem.sliderItem.min = int.Parse(item.Value.GetProperty("min").ToString());
                                 configItem.sliderItem.max = int.Parse(item.Value.GetProperty("max").ToString());
                                 configItem.sliderItem.tick = int.Parse(item.Value.GetProperty("tick").ToString());
                                 configItem.sliderItem.value = int.Parse(value);
                                 break;
                             case "dropdown":
-                                configItem.typeIndex = (int)(EffectType.Dropdown);
+                                configItem.typeIndex = (int)EffectType.Dropdown;
                                 configItem.dropdownItem.value = int.Parse(value);
                                 configItem.dropdownItem.items.Clear();
                                 var dropdown = item.Value.GetProperty("items");
@@ -528,7 +528,7 @@ namespace CydeRel
                                 }
                                 break;
                             case "folderDropdown":
-                                configItem.typeIndex = (int)(EffectType.FolderDropdown);
+                                configItem.typeIndex = (int)EffectType.FolderDropdown;
                                 configItem.folderItem.filter = item.Value.GetProperty("filter").ToString();
                                 configItem.folderItem.folder = item.Value.GetProperty("folder").ToString();
                                 configItem.folderItem.value = value;
@@ -540,16 +540,16 @@ namespace CydeRel
                                     {
                                         if (Directory.Exists(configItem.folderItem.path))
                                         {
-                                            foreach (var items in Directory.GetFiles(configItem.folderItem.path))
+                                            foreach (var file in Directory.GetFiles(configItem.folderItem.path))
                                             {
                                                 if (string.IsNullOrEmpty(configItem.folderItem.filter))
-                                                    configItem.folderItem.items.Add(Path.GetFileName(items));
+                                                    configItem.folderItem.items.Add(Path.GetFileName(file));
                                                 else
                                                 {
-                                                    string ext = "*" + Path.GetExtension(items);
+                                                    string ext = "*" + Path.GetExtension(file);
                                                     if (Array.Exists(configItem.folderItem.filter.Split(';'), f => string.Equals(f.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
                                                     {
-                                                        configItem.folderItem.items.Add(Path.GetFileName(items));
+                                                        configItem.folderItem.items.Add(Path.GetFileName(file));
                                                     }
 
                                                 }
@@ -562,15 +562,15 @@ namespace CydeRel
                                 );
                                 break;
                             case "folderSelect":
-                                configItem.typeIndex = (int)(EffectType.FolderSelect);
+                                configItem.typeIndex = (int)EffectType.FolderSelect;
                                 configItem.folderSelItem.value = value;
                                 break;
                             case "font":
-                                configItem.typeIndex = (int)(EffectType.Font);
+                                configItem.typeIndex = (int)EffectType.Font;
                                 configItem.fontItem.value = value;
                                 break;
                             default:
-                                configItem.typeIndex = 0;
+                                configItem.typeIndex = (int)EffectType.Label;
                                 configItem.labelItem.value = value;
                                 break;
                         }
@@ -650,34 +650,34 @@ namespace CydeRel
                             switch (configItem.type)
                             {
                                 case "list":
-                                    configItem.typeIndex = (int)(EffectType.List);
+                                    configItem.typeIndex = (int)EffectType.List;
                                     configItem.listItem.separator = item.Value.GetProperty("separator").ToString();
                                     configItem.listItem.SetValue(value);
                                     break;
 
                                 case "title":
-                                    configItem.typeIndex = (int)(EffectType.Title);
+                                    configItem.typeIndex = (int)EffectType.Title;
                                     break;
                                 case "split":
-                                    configItem.typeIndex = (int)(EffectType.Split);
+                                    configItem.typeIndex = (int)EffectType.Split;
                                     break;
                                 case "checkbox":
-                                    configItem.typeIndex = (int)(EffectType.CheckBox);
+                                    configItem.typeIndex = (int)EffectType.CheckBox;
                                     configItem.checkboxItem.value = bool.Parse(value);
                                     break;
                                 case "color":
-                                    configItem.typeIndex = (int)(EffectType.Color);
+                                    configItem.typeIndex = (int)EffectType.Color;
                                     configItem.colorItem.value = value;
                                     break;
                                 case "slider":
-                                    configItem.typeIndex = (int)(EffectType.Slider);
+                                    configItem.typeIndex = (int)EffectType.Slider;
                                     configItem.sliderItem.min = int.Parse(item.Value.GetProperty("min").ToString());
                                     configItem.sliderItem.max = int.Parse(item.Value.GetProperty("max").ToString());
                                     configItem.sliderItem.tick = int.Parse(item.Value.GetProperty("tick").ToString());
                                     configItem.sliderItem.value = int.Parse(value);
                                     break;
                                 case "dropdown":
-                                    configItem.typeIndex = (int)(EffectType.Dropdown);
+                                    configItem.typeIndex = (int)EffectType.Dropdown;
                                     configItem.dropdownItem.value = int.Parse(value);
                                     configItem.dropdownItem.items.Clear();
                                     var dropdown = item.Value.GetProperty("items");
@@ -687,7 +687,7 @@ namespace CydeRel
                                     }
                                     break;
                                 case "folderDropdown":
-                                    configItem.typeIndex = (int)(EffectType.FolderDropdown);
+                                    configItem.typeIndex = (int)EffectType.FolderDropdown;
                                     configItem.folderItem.filter = item.Value.GetProperty("filter").ToString();
                                     configItem.folderItem.folder = item.Value.GetProperty("folder").ToString();
                                     configItem.folderItem.value = value;
@@ -699,16 +699,16 @@ namespace CydeRel
                                         {
                                             if (Directory.Exists(configItem.folderItem.path))
                                             {
-                                                foreach (var items in Directory.GetFiles(configItem.folderItem.path))
+                                                foreach (var file in Directory.GetFiles(configItem.folderItem.path))
                                                 {
                                                     if (string.IsNullOrEmpty(configItem.folderItem.filter))
-                                                        configItem.folderItem.items.Add(Path.GetFileName(items));
+                                                        configItem.folderItem.items.Add(Path.GetFileName(file));
                                                     else
                                                     {
-                                                        string ext = "*" + Path.GetExtension(items);
+                                                        string ext = "*" + Path.GetExtension(file);
                                                         if (Array.Exists(configItem.folderItem.filter.Split(';'), f => string.Equals(f.Trim(), ext, StringComparison.OrdinalIgnoreCase)))
                                                         {
-                                                            configItem.folderItem.items.Add(Path.GetFileName(items));
+                                                            configItem.folderItem.items.Add(Path.GetFileName(file));
 
                                                         }
 
@@ -722,15 +722,15 @@ namespace CydeRel
                                     );
                                     break;
                                 case "folderSelect":
-                                    configItem.typeIndex = (int)(EffectType.FolderSelect);
+                                    configItem.typeIndex = (int)EffectType.FolderSelect;
                                     configItem.folderSelItem.value = value;
                                     break;
                                 case "font":
-                                    configItem.typeIndex = (int)(EffectType.Font);
+                                    configItem.typeIndex = (int)EffectType.Font;
                                     configItem.fontItem.value = value;
                                     break;
                                 default:
-                                    configItem.typeIndex = 0;
+                                    configItem.typeIndex = (int)EffectType.Label;
                                     configItem.labelItem.value = value;
                                     break;
                             }

@@ -110,26 +110,27 @@ namespace EffectConfigModule
         }
         /// <summary>
         /// Undoes the mouse shielding turned on at load, releases the key repeat timer and closes
-        /// the child windows. _sdw is not closed here, so a design window can outlive this one.
+        /// the child windows. _saveDesignWindow is not closed here, so a design window can outlive
+        /// this one.
         /// </summary>
         private void OnClosedEvent(object sender, EventArgs e)
         {
             MouseHookManager.Instance.SetShieldMouse(false);
             _keyDownTimer.Dispose();
-            if (_sw != null)
+            if (_saveConfigWindow != null)
             {
-                _sw.Close();
-                _sw = null;
+                _saveConfigWindow.Close();
+                _saveConfigWindow = null;
             }
-            if (_aw != null)
+            if (_autoCfgWindow != null)
             {
-                _aw.Close();
-                _aw = null;
+                _autoCfgWindow.Close();
+                _autoCfgWindow = null;
             }
         }
-        private SaveConfigWindow _sw;
-        private SaveDesignWindow _sdw;
-        private AutoCfgWindow _aw;
+        private SaveConfigWindow _saveConfigWindow;
+        private SaveDesignWindow _saveDesignWindow;
+        private AutoCfgWindow _autoCfgWindow;
 
         public void SetDataContext(EffectConfigInfo vm)
         {
@@ -152,8 +153,8 @@ namespace EffectConfigModule
         }
 
         /// <summary>
-        /// Resets every item with a non-negative typeIndex to its default, except typeIndex 5 and
-        /// 6; items with a negative typeIndex are left alone. Any exception stops the loop partway
+        /// Resets every item with a non-negative typeIndex to its default, except folder dropdowns
+        /// and folder selects; items with a negative typeIndex are left alone. Any exception stops the loop partway
         /// through.
         /// </summary>
         private void Restore_Click(object sender, RoutedEventArgs e)
@@ -162,7 +163,7 @@ namespace EffectConfigModule
             {
                 foreach (var item in _vm.items)
                 {
-                    if (item.typeIndex >= 0 && item.typeIndex != 5 && item.typeIndex != 6)
+                    if (item.typeIndex >= 0 && item.typeIndex != (int)EffectType.FolderDropdown && item.typeIndex != (int)EffectType.FolderSelect)
                     {
                         item.SetValue(item.defaultValue);
                     }
@@ -438,48 +439,48 @@ namespace EffectConfigModule
         }
 
         /// <summary>
-        /// Only one save window at a time; the Closed handler clears _sw so that another one can be
+        /// Only one save window at a time; the Closed handler clears _saveConfigWindow so that another one can be
         /// opened.
         /// </summary>
         private void SaveConfig_Click(object sender, RoutedEventArgs e)
         {
-            if (_sw == null)
+            if (_saveConfigWindow == null)
             {
-                _sw = new SaveConfigWindow(_vm);
-                _sw.Closed += (s, d) =>
+                _saveConfigWindow = new SaveConfigWindow(_vm);
+                _saveConfigWindow.Closed += (s, d) =>
                 {
                     try
                     {
-                        _sw = null;
+                        _saveConfigWindow = null;
                     }
                     catch
                     {
                     }
                 };
-                _sw.Owner = this;
-                _sw.Show();
+                _saveConfigWindow.Owner = this;
+                _saveConfigWindow.Show();
             }
         }
         private void SaveDesign_Click(object sender, RoutedEventArgs e)
         {
             // Writes the current values to the active config before the design window reads them.
             EffectConfigTool.SaveConfig(_vm, _vm.effectConfigPath);
-            if (_sdw == null)
+            if (_saveDesignWindow == null)
             {
-                _sdw = new SaveDesignWindow(_vm, _designSize, _dpi);
-                _sdw.Closed += (s, d) =>
+                _saveDesignWindow = new SaveDesignWindow(_vm, _designSize, _dpi);
+                _saveDesignWindow.Closed += (s, d) =>
                 {
                     try
                     {
-                        _sdw = null;
+                        _saveDesignWindow = null;
                     }
                     catch
                     {
                     }
                 };
-                _sdw.Owner = this;
-                _sdw.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                _sdw.Show();
+                _saveDesignWindow.Owner = this;
+                _saveDesignWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                _saveDesignWindow.Show();
             }
         }
         private void LoadConfig_Click(object sender, RoutedEventArgs e)
@@ -528,21 +529,21 @@ namespace EffectConfigModule
         {
             try
             {
-                if (_aw == null)
+                if (_autoCfgWindow == null)
                 {
-                    _aw = new AutoCfgWindow(_vm);
-                    _aw.Closed += (s, d) =>
+                    _autoCfgWindow = new AutoCfgWindow(_vm);
+                    _autoCfgWindow.Closed += (s, d) =>
                     {
                         try
                         {
-                            _aw = null;
+                            _autoCfgWindow = null;
                         }
                         catch
                         {
                         }
                     };
-                    _aw.Owner = this;
-                    _aw.Show();
+                    _autoCfgWindow.Owner = this;
+                    _autoCfgWindow.Show();
                 }
             }
             catch
@@ -746,14 +747,14 @@ namespace EffectConfigModule
             {
                 return;
             }
-            listValue lit = (listValue)(item.DataContext);
+            listValue lit = (listValue)item.DataContext;
             if (lit == null)
             {
                 return;
             }
             // The menu is not part of the list's visual tree, so the code walks up from the
             // PlacementTarget to the enclosing ListBox, whose DataContext is the config item.
-            var parent = VisualTreeHelper.GetParent(((ContextMenu)((FrameworkElement)item).Parent).PlacementTarget);
+            var parent = VisualTreeHelper.GetParent(((ContextMenu)item.Parent).PlacementTarget);
             while (parent != null)
             {
                 if (parent is System.Windows.Controls.ListBox)
@@ -766,7 +767,7 @@ namespace EffectConfigModule
             {
                 return;
             }
-            EffectConfigItem eitem = ((parent as ListBox).DataContext) as EffectConfigItem;
+            EffectConfigItem eitem = (parent as ListBox).DataContext as EffectConfigItem;
             if (eitem == null)
             {
                 return;
@@ -787,12 +788,12 @@ namespace EffectConfigModule
             {
                 return;
             }
-            listValue lit = (listValue)(item.DataContext);
+            listValue lit = (listValue)item.DataContext;
             if (lit == null)
             {
                 return;
             }
-            var parent = VisualTreeHelper.GetParent(((ContextMenu)((FrameworkElement)item).Parent).PlacementTarget);
+            var parent = VisualTreeHelper.GetParent(((ContextMenu)item.Parent).PlacementTarget);
             while (parent != null)
             {
                 if (parent is System.Windows.Controls.ListBox)
@@ -805,7 +806,7 @@ namespace EffectConfigModule
             {
                 return;
             }
-            EffectConfigItem eitem = ((parent as ListBox).DataContext) as EffectConfigItem;
+            EffectConfigItem eitem = (parent as ListBox).DataContext as EffectConfigItem;
             if (eitem == null)
             {
                 return;
@@ -820,12 +821,12 @@ namespace EffectConfigModule
             {
                 return;
             }
-            listValue lit = (listValue)(item.DataContext);
+            listValue lit = (listValue)item.DataContext;
             if (lit == null)
             {
                 return;
             }
-            var parent = VisualTreeHelper.GetParent(((ContextMenu)((FrameworkElement)item).Parent).PlacementTarget);
+            var parent = VisualTreeHelper.GetParent(((ContextMenu)item.Parent).PlacementTarget);
             while (parent != null)
             {
                 if (parent is System.Windows.Controls.ListBox)
@@ -838,7 +839,7 @@ namespace EffectConfigModule
             {
                 return;
             }
-            EffectConfigItem eitem = ((parent as ListBox).DataContext) as EffectConfigItem;
+            EffectConfigItem eitem = (parent as ListBox).DataContext as EffectConfigItem;
             if (eitem == null)
             {
                 return;
@@ -854,7 +855,7 @@ namespace EffectConfigModule
         }
         private void CleanList_Click(object sender, RoutedEventArgs e)
         {
-            var parent = VisualTreeHelper.GetParent(((ContextMenu)((FrameworkElement)(MenuItem)sender).Parent).PlacementTarget);
+            var parent = VisualTreeHelper.GetParent(((ContextMenu)((MenuItem)sender).Parent).PlacementTarget);
             while (parent != null)
             {
                 if (parent is System.Windows.Controls.ListBox)
@@ -867,7 +868,7 @@ namespace EffectConfigModule
             {
                 return;
             }
-            EffectConfigItem eitem = ((parent as ListBox).DataContext) as EffectConfigItem;
+            EffectConfigItem eitem = (parent as ListBox).DataContext as EffectConfigItem;
             if (eitem == null)
             {
                 return;

@@ -100,14 +100,11 @@ namespace EffectConfigModule
                 }
 
                 string folder = $"{PathHelp.GetAppdataPath()}\\WelmeVan\\Design\\{name}\\";
-                folder.ToLower();
 
-                bool isSavePlugin = false;
-                isSavePlugin = SavePlugin.IsChecked.Value;
+                bool isSavePlugin = SavePlugin.IsChecked.Value;
 
                 // Answering No skips the save, but the window still closes below.
-                bool contains = Directory.Exists(folder);
-                if (contains)
+                if (Directory.Exists(folder))
                 {
                     var result = MessageBox.Show("已经存在相同文件,是否覆盖", "提示", MessageBoxButton.YesNo);
                     if (result == MessageBoxResult.Yes)

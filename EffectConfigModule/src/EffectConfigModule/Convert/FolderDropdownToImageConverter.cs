@@ -58,7 +58,7 @@ namespace EffectConfigModule.Convert
                 limit = int.Parse(parameter.ToString());
             }
 
-            return ConvertImageFunction.ConvImage(path.ToString(), limit);
+            return ConvertImageFunction.ConvImage(path, limit);
         }
 
         /// <summary>

@@ -48,7 +48,6 @@ namespace EffectConfigModule.Convert
                     if (strColor.Length > 0)
                     {
                         BrushConverter converter = new BrushConverter();
-                        SolidColorBrush brush = new SolidColorBrush();
 
                         return converter.ConvertFromString(strColor) as SolidColorBrush;
                     }

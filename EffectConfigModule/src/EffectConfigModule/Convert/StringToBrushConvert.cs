@@ -37,7 +37,6 @@ namespace EffectConfigModule.Convert
                     if (strColor.Length > 0)
                     {
                         BrushConverter converter = new BrushConverter();
-                        SolidColorBrush brush = new SolidColorBrush();
 
                         // Text BrushConverter cannot parse throws, and the catch below returns the
                         // default brush.

@@ -147,7 +147,7 @@ namespace EffectConfigModule.Help
                 // The wheel amount is the high word of mouseData, cast to Int16 to keep its sign:
                 // 0xFF88 gives -120, not 65416. Every other event gets 0, and Clicks is 2 only for
                 // a double click.
-                MouseEventArgs ex = new MouseEventArgs(button, (mouseEvent == MouseEventType.DoubleClick ? 2 : 1), mouseHookStruct.pt.x, mouseHookStruct.pt.y,
+                MouseEventArgs args = new MouseEventArgs(button, (mouseEvent == MouseEventType.DoubleClick ? 2 : 1), mouseHookStruct.pt.x, mouseHookStruct.pt.y,
                     (mouseEvent == MouseEventType.MouseWheel ? (Int16)((mouseHookStruct.mouseData >> 16) & 0xffff) : 0));
 
                 //这是鼠标右键弹出菜单操作，自己演示的时候可以把它注释掉，可以正常显示MouseUp事件
@@ -160,7 +160,7 @@ namespace EffectConfigModule.Help
                     case MouseEventType.MouseDown:
                         if (MouseDown != null && _shieldMouseInteraction == false)
                         {
-                            App.Current.Dispatcher.InvokeAsync(() => { MouseDown(this, ex); });
+                            App.Current.Dispatcher.InvokeAsync(() => { MouseDown(this, args); });
                         }
                         break;
                     case MouseEventType.MouseUp:
@@ -172,7 +172,7 @@ namespace EffectConfigModule.Help
                         }
                         if (MouseUp != null && _shieldMouseInteraction == false)
                         {
-                            App.Current.Dispatcher.InvokeAsync(() => { MouseUp(this, ex); });
+                            App.Current.Dispatcher.InvokeAsync(() => { MouseUp(this, args); });
                         }
                         break;
                     case MouseEventType.DoubleClick:
@@ -184,13 +184,13 @@ namespace EffectConfigModule.Help
                     case MouseEventType.MouseWheel:
                         if (MouseWheel != null)
                         {
-                            App.Current.Dispatcher.InvokeAsync(() => { MouseWheel(this, ex); });
+                            App.Current.Dispatcher.InvokeAsync(() => { MouseWheel(this, args); });
                         }
                         break;
                     case MouseEventType.MouseMove:
                         if (MouseMove != null)
                         {
-                            App.Current.Dispatcher.InvokeAsync(() => { MouseMove(this, ex); });
+                            App.Current.Dispatcher.InvokeAsync(() => { MouseMove(this, args); });
                         }
                         break;
                     default:
