@@ -17,9 +17,9 @@ namespace QuameNix.Tool
         /// <param name="lnkName">快捷方式名称</param>
         /// <param name="bStartUp">是否开机启动</param>
         /// <param name="iconPath">图标地址</param>
-        /// <param name="argusments">附带参数</param>
+        /// <param name="arguments">附带参数</param>
         /// <param name="Description">描述</param>
-        public static bool SetStartUp(string exeDir, string exeName, string lnkName, bool bStartUp = true, string iconPath = "", string argusments = "", string Description = "酷壁PC客户端")
+        public static bool SetStartUp(string exeDir, string exeName, string lnkName, bool bStartUp = true, string iconPath = "", string arguments = "", string Description = "酷壁PC客户端")
         {
             string fileName = Environment.GetFolderPath(Environment.SpecialFolder.Startup) + $@"\{lnkName}.lnk";
             if (bStartUp)
@@ -32,16 +32,16 @@ namespace QuameNix.Tool
                     if (File.Exists(fileName))
                         File.Delete(fileName);
                     openPath = System.IO.Path.Combine(exeDir, exeName);
-                    var willWshShell = new IWshRuntimeLibrary.WshShell();
-                    var iwShortcut = (IWshRuntimeLibrary.IWshShortcut)willWshShell.CreateShortcut(fileName);
-                    iwShortcut.TargetPath = openPath;
-                    iwShortcut.WorkingDirectory = exeDir;
+                    var wshShell = new IWshRuntimeLibrary.WshShell();
+                    var shortcut = (IWshRuntimeLibrary.IWshShortcut)wshShell.CreateShortcut(fileName);
+                    shortcut.TargetPath = openPath;
+                    shortcut.WorkingDirectory = exeDir;
                     // Window style 1 opens the program in a normal window.
-                    iwShortcut.WindowStyle = 1;
-                    iwShortcut.Description = Description;
-                    iwShortcut.IconLocation = iconPath;
-                    iwShortcut.Arguments = argusments;
-                    iwShortcut.Save();
+                    shortcut.WindowStyle = 1;
+                    shortcut.Description = Description;
+                    shortcut.IconLocation = iconPath;
+                    shortcut.Arguments = arguments;
+                    shortcut.Save();
                     return true;
                 }
                 catch (Exception)
