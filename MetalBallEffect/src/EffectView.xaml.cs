@@ -49,7 +49,7 @@ namespace MetalBallEffect
         public SaveDesignWindow _saveDesignWindow = null;
 
         public bool _bAutoHue = false;
-        public bool _bAtuoWidthHeight = false;
+        public bool _bAutoWidthHeight = false;
         public bool _bAutoRefracton = false;
         public bool _bAutoChangeColor = false;
         public bool _bAutoBreathe = false;
@@ -58,7 +58,7 @@ namespace MetalBallEffect
         public double _curHue;
 
 
-        public Color _chageColor;
+        public Color _changeColor;
         public Color _orgColor;
         public Color _curColor;
 
@@ -382,13 +382,13 @@ namespace MetalBallEffect
                         {
 
                             // The image is loaded against the control's current size.
-                            BitmapImage loadBimap = AssistHelp.LoadLocalImage((value), (int)this.ActualWidth, (int)this.ActualHeight);
+                            BitmapImage loadBitmap = AssistHelp.LoadLocalImage(value, (int)this.ActualWidth, (int)this.ActualHeight);
 
-                            if (loadBimap != null)
+                            if (loadBitmap != null)
                             {
-                                this.ImgBk.ImageSource = loadBimap;
-                                _imageSize.Width = loadBimap.PixelWidth;
-                                _imageSize.Height = loadBimap.PixelHeight;
+                                this.ImgBk.ImageSource = loadBitmap;
+                                _imageSize.Width = loadBitmap.PixelWidth;
+                                _imageSize.Height = loadBitmap.PixelHeight;
                                 LimitSize();
                                 GC.Collect();
                                 // This break leaves the whole switch, so the default-image
@@ -412,8 +412,7 @@ namespace MetalBallEffect
                         // Values are 1 = Fill, 2 = Uniform and 3 = UniformToFill. Any other number
                         // keeps the image Uniform and gives the visual brush no stretch. A
                         // non-integer string throws FormatException.
-                        var i = int.Parse(value);
-                        switch (i)
+                        switch (int.Parse(value))
                         {
                             case 1:
                                 {
@@ -446,8 +445,7 @@ namespace MetalBallEffect
                 case "speed":
                     {
                         // The setting is in thousandths per frame. For example, "30" gives 0.03.
-                        var d = double.Parse(value) / 1000.0f;
-                        _curSpeed = d;
+                        _curSpeed = double.Parse(value) / 1000.0f;
                     }
                     break;
                
@@ -531,10 +529,10 @@ namespace MetalBallEffect
                     break;
                 case "AtuoWidthHeight":
                     {
-                        _bAtuoWidthHeight = bool.Parse(value);
+                        _bAutoWidthHeight = bool.Parse(value);
                         // Turning auto mode on does not change the resolution here. The 1 by 1
                         // values are only sent on the next SizeChanged.
-                        if (!_bAtuoWidthHeight)
+                        if (!_bAutoWidthHeight)
                         {
                             _effect.ResolutionX = this.ActualWidth;
                             _effect.ResolutionY = this.ActualHeight;
@@ -629,9 +627,9 @@ namespace MetalBallEffect
             int G1 = _orgColor.G * 256;
             int B1 = _orgColor.B * 256;
 
-            int incR = (int)(-(R1 - _chageColor.R * 256) / 255);
-            int incG = (int)(-(G1 - _chageColor.G * 256) / 255);
-            int incB = (int)(-(B1 - _chageColor.B * 256) / 255);
+            int incR = -(R1 - _changeColor.R * 256) / 255;
+            int incG = -(G1 - _changeColor.G * 256) / 255;
+            int incB = -(B1 - _changeColor.B * 256) / 255;
 
             if (_argColor.Count == 0)
             {
@@ -660,7 +658,7 @@ namespace MetalBallEffect
             if (_effect != null)
             {
                 // Auto mode sends 1 by 1 instead of the pixel size of the control.
-                if (_bAtuoWidthHeight)
+                if (_bAutoWidthHeight)
                 {
                     _effect.ResolutionX = 1;
                     _effect.ResolutionY = 1;

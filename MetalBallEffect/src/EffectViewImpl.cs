@@ -8,22 +8,22 @@ namespace MetalBallEffect
     /// </summary>
     public class EffectViewImpl
     {
-        static Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+        static Dictionary<string, EffectView> _effectManager = new Dictionary<string, EffectView>();
 
         public static FrameworkElement CreateView(string guid, int monitorIndex, string dllPath)
         {
-            if (!_effectManger.ContainsKey(guid))
+            if (!_effectManager.ContainsKey(guid))
             {
-                _effectManger[guid] = new EffectView(monitorIndex, dllPath);
+                _effectManager[guid] = new EffectView(monitorIndex, dllPath);
             }
-            return _effectManger[guid];
+            return _effectManager[guid];
         }
 
         public static void NotifyEffect(Dictionary<string, object> cfg)
         {
             try
             {
-                if (cfg.TryGetValue("guid", out object guid) && _effectManger.TryGetValue(guid.ToString(), out EffectView view))
+                if (cfg.TryGetValue("guid", out object guid) && _effectManager.TryGetValue(guid.ToString(), out EffectView view))
                 {
                     view?.NotifyEffect(cfg);
                 }
