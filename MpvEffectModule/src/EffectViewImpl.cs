@@ -9,7 +9,7 @@ namespace MpvEffectModule
     /// </summary>
     public class EffectViewImpl
     {
-        private static Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+        private static Dictionary<string, EffectView> _effectManager = new Dictionary<string, EffectView>();
         
         /// <summary>
         /// A repeated guid returns the cached view unchanged, even when monitorIndex or dllPath
@@ -17,10 +17,10 @@ namespace MpvEffectModule
         /// </summary>
         public static FrameworkElement CreateView(string guid, int monitorIndex, string dllPath)
         {
-            if (_effectManger.ContainsKey(guid))
-            { return _effectManger[guid]; }
-            _effectManger[guid] = new EffectView(monitorIndex, dllPath);
-            return _effectManger[guid];
+            if (_effectManager.ContainsKey(guid))
+            { return _effectManager[guid]; }
+            _effectManager[guid] = new EffectView(monitorIndex, dllPath);
+            return _effectManager[guid];
         }
 
         public static void NotifyEffect(Dictionary<string, object> cfg)
@@ -31,8 +31,8 @@ namespace MpvEffectModule
                 if (!cfg.ContainsKey("guid"))
                     return;
                 var key= cfg["guid"].ToString();
-                if (_effectManger.ContainsKey(key))
-                { _effectManger[key]?.NotifyEffect(cfg); }
+                if (_effectManager.ContainsKey(key))
+                { _effectManager[key]?.NotifyEffect(cfg); }
             }catch {
             }
         }

@@ -39,13 +39,13 @@ namespace MpvEffectModule.Local
                 if (_borderColor == null) return;
                 // The window DC covers the non-client area, so the border lands on the frame
                 // itself and not only inside the client area.
-                var h = GetWindowDC(this.Handle);
-                var g = Graphics.FromHdc(h);
+                var hdc = GetWindowDC(this.Handle);
+                var graphics = Graphics.FromHdc(hdc);
                 try
                 {
                     // Every side uses the ARGB of the brush; any brush that is not a SolidColorBrush
                     // throws an InvalidCastException here.
-                    ControlPaint.DrawBorder(g, new Rectangle(0, 0, this.Width, this.Height), System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
+                    ControlPaint.DrawBorder(graphics, new Rectangle(0, 0, this.Width, this.Height), System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
                         , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
                         , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid
                         , System.Drawing.Color.FromArgb(((SolidColorBrush)_borderColor).Color.A, ((SolidColorBrush)_borderColor).Color.R, ((SolidColorBrush)_borderColor).Color.G, ((SolidColorBrush)_borderColor).Color.B), _borderWidth, ButtonBorderStyle.Solid);
@@ -54,8 +54,8 @@ namespace MpvEffectModule.Local
                 {
                     // The Graphics object is disposed before the DC is released, and each
                     // GetWindowDC needs a matching ReleaseDC, even when the drawing throws.
-                    g.Dispose();
-                    ReleaseDC(this.Handle, h);
+                    graphics.Dispose();
+                    ReleaseDC(this.Handle, hdc);
                 }
             }
         }

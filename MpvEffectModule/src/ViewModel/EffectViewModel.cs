@@ -20,7 +20,7 @@ namespace MpvEffectModule.ViewModel
         #endregion
 
         #region Property
-        public Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+        public Dictionary<string, EffectView> _effectManager = new Dictionary<string, EffectView>();
         private string _dllPath = "";
         public string dllPath
         {
