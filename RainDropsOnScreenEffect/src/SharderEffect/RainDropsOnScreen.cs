@@ -53,7 +53,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "Time",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(0)));
+            new UIPropertyMetadata(1D, PixelShaderConstantCallback(0)));
 
         /// <summary>
         /// Gets or sets the Time property.
@@ -78,7 +78,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ResolutionX",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1280D)), PixelShaderConstantCallback(1)));
+            new UIPropertyMetadata(1280D, PixelShaderConstantCallback(1)));
 
         /// <summary>
         /// Gets or sets the ResolutionX property.
@@ -98,7 +98,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ResolutionY",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1024D)), PixelShaderConstantCallback(2)));
+            new UIPropertyMetadata(1024D, PixelShaderConstantCallback(2)));
 
         /// <summary>
         /// Gets or sets the ResolutionY property.
@@ -116,7 +116,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "DiskRadius",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(3)));
+            new UIPropertyMetadata(1D, PixelShaderConstantCallback(3)));
 
         /// <summary>
         /// Gets or sets the DiskRadius property.
@@ -134,7 +134,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "Direction",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(4)));
+            new UIPropertyMetadata(0D, PixelShaderConstantCallback(4)));
 
         /// <summary>
         /// Gets or sets the Direction property.
@@ -152,7 +152,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ImgHue",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(5)));
+            new UIPropertyMetadata(0D, PixelShaderConstantCallback(5)));
 
         /// <summary>
         /// Gets or sets the ImgHue property.
@@ -170,7 +170,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ImgSat",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(6)));
+            new UIPropertyMetadata(1D, PixelShaderConstantCallback(6)));
 
         /// <summary>
         /// Gets or sets the ImgSat property.
@@ -188,7 +188,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ImgLum",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(7)));
+            new UIPropertyMetadata(0D, PixelShaderConstantCallback(7)));
 
         /// <summary>
         /// Gets or sets the ImgLum property.
@@ -206,7 +206,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "RainDensity",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(5D)), PixelShaderConstantCallback(8)));
+            new UIPropertyMetadata(5D, PixelShaderConstantCallback(8)));
 
         /// <summary>
         /// Gets or sets the RainDensity property.
@@ -224,7 +224,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "RainSize",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(9)));
+            new UIPropertyMetadata(1D, PixelShaderConstantCallback(9)));
 
         /// <summary>
         /// Gets or sets the RainSize property.
@@ -242,7 +242,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "RainAngle",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(100D)), PixelShaderConstantCallback(10)));
+            new UIPropertyMetadata(100D, PixelShaderConstantCallback(10)));
 
         /// <summary>
         /// Gets or sets the RainAngle property.
@@ -279,7 +279,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "RainLum",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0.25D)), PixelShaderConstantCallback(12)));
+            new UIPropertyMetadata(0.25D, PixelShaderConstantCallback(12)));
 
         /// <summary>
         /// Gets or sets the RainLum property.
@@ -297,7 +297,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "WaterDropSize",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(15D)), PixelShaderConstantCallback(13)));
+            new UIPropertyMetadata(15D, PixelShaderConstantCallback(13)));
 
         /// <summary>
         /// Gets or sets the WaterDropSize property.
@@ -315,7 +315,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "DropDensity",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(14)));
+            new UIPropertyMetadata(1D, PixelShaderConstantCallback(14)));
 
         /// <summary>
         /// Gets or sets the DropDensity property.
@@ -333,7 +333,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "Imgshake",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(15)));
+            new UIPropertyMetadata(1D, PixelShaderConstantCallback(15)));
 
         /// <summary>
         /// Gets or sets the Imgshake property.
@@ -351,7 +351,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ImgshakeSpeed",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0.3D)), PixelShaderConstantCallback(16)));
+            new UIPropertyMetadata(0.3D, PixelShaderConstantCallback(16)));
 
         /// <summary>
         /// Gets or sets the ImgshakeSpeed property.
@@ -369,7 +369,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "ImgshakeRange",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(17)));
+            new UIPropertyMetadata(0D, PixelShaderConstantCallback(17)));
 
         /// <summary>
         /// Gets or sets the ImgshakeRange property.
@@ -387,7 +387,7 @@ namespace RainDropsOnScreenEffect.SharderEffect
             "Lightning",
             typeof(double),
             typeof(RainDropsOnScreen),
-            new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(18)));
+            new UIPropertyMetadata(0D, PixelShaderConstantCallback(18)));
 
         /// <summary>
         /// Gets or sets the Lightning property.
