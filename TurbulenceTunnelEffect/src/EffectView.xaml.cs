@@ -66,7 +66,7 @@ namespace TurbulenceTunnelEffect
         //当前色相旋转角度
         public double _curHue = 0.0;
         //切换颜色
-        public Color _chageColor;
+        public Color _changeColor;
         //当前颜色
         public Color _orgColor;
         //变化颜色
@@ -248,21 +248,21 @@ namespace TurbulenceTunnelEffect
                                     var path = cfg["path"].ToString();
                                     if (!string.IsNullOrEmpty(path) && File.Exists(path))
                                     {
-                                        var extention = Path.GetExtension(path);
+                                        var extension = Path.GetExtension(path);
                                         // Matched by substring, not by equality, so any extension
                                         // containing one of these names counts. Config extensions
                                         // are tested before image ones.
-                                        if (extention.IndexOf("json", StringComparison.CurrentCultureIgnoreCase) != -1 ||
-                                            extention.IndexOf("cfg", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                        if (extension.IndexOf("json", StringComparison.CurrentCultureIgnoreCase) != -1 ||
+                                            extension.IndexOf("cfg", StringComparison.CurrentCultureIgnoreCase) != -1)
                                         {
                                             _defaultCfgPath = path;
                                             _effectConfig.LoadConfigPath(_defaultCfgPath);
                                             RefreshEffect();
                                         }
-                                        else if (extention.IndexOf("bmp", StringComparison.CurrentCultureIgnoreCase) != -1 ||
-                                            extention.IndexOf("png", StringComparison.CurrentCultureIgnoreCase) != -1 ||
-                                            extention.IndexOf("jpg", StringComparison.CurrentCultureIgnoreCase) != -1 ||
-                                            extention.IndexOf("jpeg", StringComparison.CurrentCultureIgnoreCase) != -1)
+                                        else if (extension.IndexOf("bmp", StringComparison.CurrentCultureIgnoreCase) != -1 ||
+                                            extension.IndexOf("png", StringComparison.CurrentCultureIgnoreCase) != -1 ||
+                                            extension.IndexOf("jpg", StringComparison.CurrentCultureIgnoreCase) != -1 ||
+                                            extension.IndexOf("jpeg", StringComparison.CurrentCultureIgnoreCase) != -1)
                                         {
                                             // The new picture is applied and saved through the
                                             // ImageBk item, matched without regard to case. If the
@@ -414,9 +414,8 @@ namespace TurbulenceTunnelEffect
                     break;
                 case "ImageStrength":
                     {
-                        var im = int.Parse(value);
                         // Any number other than 1 to 3 leaves the outer brush unscaled.
-                        switch (im)
+                        switch (int.Parse(value))
                         {
                             case 1:
                                 ImgBk.Stretch = Stretch.Fill;
@@ -441,22 +440,19 @@ namespace TurbulenceTunnelEffect
                     {
                         // Given in thousandths, so "30" becomes 0.03, the amount Time advances per
                         // tick.
-                        var speed = double.Parse(value) / 1000.0;
-                        this._curSpeed = speed;
+                        this._curSpeed = double.Parse(value) / 1000.0;
 
                     }
                     break;
                 case "AboutReversal":
                     {
-                        var aboutReverse = bool.Parse(value);
                         // The shader takes numbers, so true and false become 1.0 and 0.0.
-                        _effect.ImgDirection = aboutReverse ? 1.0 : 0.0;
+                        _effect.ImgDirection = bool.Parse(value) ? 1.0 : 0.0;
                     }
                     break;
                 case "UpDownReversal":
                     {
-                        var aboutReverse = bool.Parse(value);
-                        _effect.ImgUpDownReverse = aboutReverse ? 1.0 : 0.0;
+                        _effect.ImgUpDownReverse = bool.Parse(value) ? 1.0 : 0.0;
                     }
                     break;
 
@@ -476,21 +472,18 @@ namespace TurbulenceTunnelEffect
                     {
                         // Like the other integer settings below, given in thousandths, so "1000"
                         // becomes 1.0.
-                        var sat = int.Parse(value) / 1000.0;
-                        _effect.ImgSat = sat;
+                        _effect.ImgSat = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "imgLum":
                     {
-                        var lum = int.Parse(value) / 1000.0;
-                        _effect.ImgLum = lum;
+                        _effect.ImgLum = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "AutoHue":
                     {
-                        var autohue = bool.Parse(value);
-                        this._bAutoHue = autohue;
-                        if (!autohue)
+                        this._bAutoHue = bool.Parse(value);
+                        if (!this._bAutoHue)
                         {
                             // ImgHue returns to the picture hue kept by imgHue.
                             _effect.ImgHue = _curHue;
@@ -499,8 +492,7 @@ namespace TurbulenceTunnelEffect
                     }
                 case "offSet":
                     {
-                        double offset = int.Parse(value) / 1000.0;
-                        _effect.OffSet = offset;
+                        _effect.OffSet = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "MoveMode":
@@ -510,59 +502,50 @@ namespace TurbulenceTunnelEffect
                     break;
                 case "Movespeed":
                     {
-                        var movesp = int.Parse(value) / 1000.0;
-                        _effect.Movespeed = movesp;
+                        _effect.Movespeed = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "NoiseFinalMultiplier":
                     {
-                        var noiseFM = int.Parse(value) / 1000.0;
-                        _effect.NoiseFinalMultiplier = noiseFM;
+                        _effect.NoiseFinalMultiplier = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "NoiseStrength":
                     {
-                        var noiseSt = int.Parse(value) / 1000.0;
-                        _effect.NoiseStrength = noiseSt;
+                        _effect.NoiseStrength = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "symmetry":
                     {
-                        var sym = bool.Parse(value) ? 1.0 : 0.0;
-                        _effect.Symmetry = sym;
+                        _effect.Symmetry = bool.Parse(value) ? 1.0 : 0.0;
                     }
                     break;
                 case "EffHue":
                     {
-                        var hue = int.Parse(value) / 10.0;
-                        _effect.EffHue = hue;
+                        _effect.EffHue = int.Parse(value) / 10.0;
                     }
                     break;
                 case "EffSat":
                     {
-                        var sat = int.Parse(value) / 1000.0;
-                        _effect.EffSat = sat;
+                        _effect.EffSat = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "EffLum":
                     {
-                        var lum = int.Parse(value) / 1000.0;
-                        _effect.EffLum = lum;
+                        _effect.EffLum = int.Parse(value) / 1000.0;
                     }
                     break;
                 case "OffCenteringX":
                     {
-                        var offcenteringX = int.Parse(value) / 1000.0;
                         // Point is a value type. Changing X alters only the field, so the whole
                         // point has to be assigned to the effect again.
-                        _OffCentering.X = offcenteringX;
+                        _OffCentering.X = int.Parse(value) / 1000.0;
                         _effect.OffCentering = _OffCentering;
                     }
                     break;
                 case "OffCenteringY":
                     {
-                        var offcenteringY = int.Parse(value) / 1000.0;
-                        _OffCentering.Y = offcenteringY;
+                        _OffCentering.Y = int.Parse(value) / 1000.0;
                         _effect.OffCentering = _OffCentering;
                     }
                     break;
@@ -603,9 +586,8 @@ namespace TurbulenceTunnelEffect
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-
             }
         }
 
@@ -639,9 +621,9 @@ namespace TurbulenceTunnelEffect
                     // ResolutionX is fixed and Y follows the view's aspect, so a 2560x1440 view
                     // gives 1920 by 1080. A zero height makes the ratio infinite and ResolutionY
                     // 0.
-                    var w = this.ActualWidth / this.ActualHeight;
+                    var aspect = this.ActualWidth / this.ActualHeight;
                     _effect.ResolutionX = 1920;
-                    _effect.ResolutionY = 1920 / w;
+                    _effect.ResolutionY = 1920 / aspect;
                 }
             }
             catch
@@ -672,15 +654,15 @@ namespace TurbulenceTunnelEffect
             int R = this._orgColor.R * 256;
             int G = this._orgColor.G * 256;
             int B = this._orgColor.B * 256;
-            int rvalue = (R - this._chageColor.R * 256) / (-255);
-            int gvalue = (G - this._chageColor.G * 256) / (-255);
-            int bvalue = (B - this._chageColor.B * 256) / (-255);
+            int rvalue = (R - this._changeColor.R * 256) / (-255);
+            int gvalue = (G - this._changeColor.G * 256) / (-255);
+            int bvalue = (B - this._changeColor.B * 256) / (-255);
             var count = 0;
             if (this._argColor.Count == 0)
             {
                 for (; count < 256; count++)
                 {
-                    _argColor.Add((System.Windows.Media.Color.FromRgb((byte)(R / 256), (byte)(G / 256), (byte)(B / 256))));
+                    _argColor.Add(System.Windows.Media.Color.FromRgb((byte)(R / 256), (byte)(G / 256), (byte)(B / 256)));
                     R += rvalue;
                     G += gvalue;
                     B += bvalue;
@@ -704,9 +686,9 @@ namespace TurbulenceTunnelEffect
             // here.
             if (this._effect != null)
             {
-                var w = this.ActualWidth / this.ActualHeight;
+                var aspect = this.ActualWidth / this.ActualHeight;
                 _effect.ResolutionX = 1920;
-                _effect.ResolutionY = 1920 / w;
+                _effect.ResolutionY = 1920 / aspect;
                 LimitSize();
             }
         }

@@ -10,16 +10,16 @@ namespace TurbulenceTunnelEffect
         /// One view per guid, never removed. A repeated guid returns the existing view and ignores
         /// the new monitor index and path.
         /// </summary>
-        static Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+        static Dictionary<string, EffectView> _effectManager = new Dictionary<string, EffectView>();
 
         public static FrameworkElement CreateView(string guid,int monitorIndex, string dllPath)
         {
-            if (_effectManger.ContainsKey(guid))
+            if (_effectManager.ContainsKey(guid))
             {
-                return _effectManger[guid];
+                return _effectManager[guid];
             }
-            _effectManger[guid] = new EffectView(monitorIndex, dllPath);
-            return _effectManger[guid];
+            _effectManager[guid] = new EffectView(monitorIndex, dllPath);
+            return _effectManager[guid];
         }
 
         public static void NotifyEffect(Dictionary<string, object> cfg)
@@ -31,9 +31,9 @@ namespace TurbulenceTunnelEffect
                 if (!cfg.ContainsKey("guid"))
                     return;
                 var effectguid = cfg["guid"].ToString();
-                if (_effectManger.ContainsKey(effectguid))
+                if (_effectManager.ContainsKey(effectguid))
                 {
-                    _effectManger[effectguid]?.NotifyEffect(cfg);
+                    _effectManager[effectguid]?.NotifyEffect(cfg);
                 }
             }
             catch

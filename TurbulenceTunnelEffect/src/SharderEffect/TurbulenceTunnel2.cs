@@ -67,7 +67,7 @@ namespace TurbulenceTunnelEffect.SharderEffect
         /// </summary>
         public static readonly DependencyProperty TimeProperty =
             DependencyProperty.Register("Time", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(0)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(0)));
 
         /// <summary>
         /// Stored as a double but narrowed to a 32-bit float on its way to the GPU, so large times
@@ -78,7 +78,7 @@ namespace TurbulenceTunnelEffect.SharderEffect
         {
             get
             {
-                return ((double)(GetValue(TimeProperty)));
+                return (double)GetValue(TimeProperty);
             }
             set
             {
@@ -93,13 +93,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
         /// </summary>
         public static readonly DependencyProperty ResolutionXProperty =
             DependencyProperty.Register("ResolutionX", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1280D)), PixelShaderConstantCallback(1)));
+                new UIPropertyMetadata(1280D, PixelShaderConstantCallback(1)));
 
         public double ResolutionX
         {
             get
             {
-                return ((double)(GetValue(ResolutionXProperty)));
+                return (double)GetValue(ResolutionXProperty);
             }
             set
             {
@@ -109,13 +109,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty ResolutionYProperty =
             DependencyProperty.Register("ResolutionY", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1024D)), PixelShaderConstantCallback(2)));
+                new UIPropertyMetadata(1024D, PixelShaderConstantCallback(2)));
 
         public double ResolutionY
         {
             get
             {
-                return ((double)(GetValue(ResolutionYProperty)));
+                return (double)GetValue(ResolutionYProperty);
             }
             set
             {
@@ -125,13 +125,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty AlphaProperty =
             DependencyProperty.Register("Alpha", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(3)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(3)));
 
         public double Alpha
         {
             get
             {
-                return ((double)(GetValue(AlphaProperty)));
+                return (double)GetValue(AlphaProperty);
             }
             set
             {
@@ -141,13 +141,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty ImgDirectionProperty =
             DependencyProperty.Register("ImgDirection", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(4)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(4)));
 
         public double ImgDirection
         {
             get
             {
-                return ((double)(GetValue(ImgDirectionProperty)));
+                return (double)GetValue(ImgDirectionProperty);
             }
             set
             {
@@ -161,13 +161,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
         /// </summary>
         public static readonly DependencyProperty ImgUpDownReverseProperty =
             DependencyProperty.Register("ImgUpDownReverse", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(5)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(5)));
 
         public double ImgUpDownReverse
         {
             get
             {
-                return ((double)(GetValue(ImgUpDownReverseProperty)));
+                return (double)GetValue(ImgUpDownReverseProperty);
             }
             set
             {
@@ -177,13 +177,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty ImgHueProperty =
             DependencyProperty.Register("ImgHue", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(6)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(6)));
 
         public double ImgHue
         {
             get
             {
-                return ((double)(GetValue(ImgHueProperty)));
+                return (double)GetValue(ImgHueProperty);
             }
             set
             {
@@ -193,13 +193,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty ImgSatProperty =
             DependencyProperty.Register("ImgSat", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(7)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(7)));
 
         public double ImgSat
         {
             get
             {
-                return ((double)(GetValue(ImgSatProperty)));
+                return (double)GetValue(ImgSatProperty);
             }
             set
             {
@@ -209,13 +209,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty ImgLumProperty =
             DependencyProperty.Register("ImgLum", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(8)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(8)));
 
         public double ImgLum
         {
             get
             {
-                return ((double)(GetValue(ImgLumProperty)));
+                return (double)GetValue(ImgLumProperty);
             }
             set
             {
@@ -229,13 +229,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
         /// </summary>
         public static readonly DependencyProperty NoiseStrengthProperty =
             DependencyProperty.Register("NoiseStrength", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1.2D)), PixelShaderConstantCallback(9)));
+                new UIPropertyMetadata(1.2D, PixelShaderConstantCallback(9)));
 
         public double NoiseStrength
         {
             get
             {
-                return ((double)(GetValue(NoiseStrengthProperty)));
+                return (double)GetValue(NoiseStrengthProperty);
             }
             set
             {
@@ -245,13 +245,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty NoiseFinalMultiplierProperty =
             DependencyProperty.Register("NoiseFinalMultiplier", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(10)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(10)));
 
         public double NoiseFinalMultiplier
         {
             get
             {
-                return ((double)(GetValue(NoiseFinalMultiplierProperty)));
+                return (double)GetValue(NoiseFinalMultiplierProperty);
             }
             set
             {
@@ -261,13 +261,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty MoveProperty =
             DependencyProperty.Register("Move", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(11)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(11)));
 
         public double Move
         {
             get
             {
-                return ((double)(GetValue(MoveProperty)));
+                return (double)GetValue(MoveProperty);
             }
             set
             {
@@ -277,13 +277,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty SymmetryProperty =
             DependencyProperty.Register("Symmetry", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(12)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(12)));
 
         public double Symmetry
         {
             get
             {
-                return ((double)(GetValue(SymmetryProperty)));
+                return (double)GetValue(SymmetryProperty);
             }
             set
             {
@@ -293,13 +293,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty OffSetProperty =
             DependencyProperty.Register("OffSet", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0.25D)), PixelShaderConstantCallback(13)));
+                new UIPropertyMetadata(0.25D, PixelShaderConstantCallback(13)));
 
         public double OffSet
         {
             get
             {
-                return ((double)(GetValue(OffSetProperty)));
+                return (double)GetValue(OffSetProperty);
             }
             set
             {
@@ -309,13 +309,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty MovespeedProperty =
             DependencyProperty.Register("Movespeed", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(14)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(14)));
 
         public double Movespeed
         {
             get
             {
-                return ((double)(GetValue(MovespeedProperty)));
+                return (double)GetValue(MovespeedProperty);
             }
             set
             {
@@ -325,13 +325,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty EffHueProperty =
             DependencyProperty.Register("EffHue", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(15)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(15)));
 
         public double EffHue
         {
             get
             {
-                return ((double)(GetValue(EffHueProperty)));
+                return (double)GetValue(EffHueProperty);
             }
             set
             {
@@ -341,13 +341,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty EffSatProperty =
             DependencyProperty.Register("EffSat", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(1D)), PixelShaderConstantCallback(16)));
+                new UIPropertyMetadata(1D, PixelShaderConstantCallback(16)));
 
         public double EffSat
         {
             get
             {
-                return ((double)(GetValue(EffSatProperty)));
+                return (double)GetValue(EffSatProperty);
             }
             set
             {
@@ -357,13 +357,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty EffLumProperty =
             DependencyProperty.Register("EffLum", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(17)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(17)));
 
         public double EffLum
         {
             get
             {
-                return ((double)(GetValue(EffLumProperty)));
+                return (double)GetValue(EffLumProperty);
             }
             set
             {
@@ -383,7 +383,7 @@ namespace TurbulenceTunnelEffect.SharderEffect
         {
             get
             {
-                return ((System.Windows.Media.Color)(GetValue(EffColorProperty)));
+                return (System.Windows.Media.Color)GetValue(EffColorProperty);
             }
             set
             {
@@ -393,13 +393,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty ForwardProperty =
             DependencyProperty.Register("Forward", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0D)), PixelShaderConstantCallback(19)));
+                new UIPropertyMetadata(0D, PixelShaderConstantCallback(19)));
 
         public double Forward
         {
             get
             {
-                return ((double)(GetValue(ForwardProperty)));
+                return (double)GetValue(ForwardProperty);
             }
             set
             {
@@ -433,13 +433,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
         /// </summary>
         public static readonly DependencyProperty LayerCountProperty =
             DependencyProperty.Register("LayerCount", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(5D)), PixelShaderConstantCallback(21)));
+                new UIPropertyMetadata(5D, PixelShaderConstantCallback(21)));
 
         public double LayerCount
         {
             get
             {
-                return ((double)(GetValue(LayerCountProperty)));
+                return (double)GetValue(LayerCountProperty);
             }
             set
             {
@@ -449,13 +449,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty AberrationProperty =
             DependencyProperty.Register("Aberration", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0.25D)), PixelShaderConstantCallback(22)));
+                new UIPropertyMetadata(0.25D, PixelShaderConstantCallback(22)));
 
         public double Aberration
         {
             get
             {
-                return ((double)(GetValue(AberrationProperty)));
+                return (double)GetValue(AberrationProperty);
             }
             set
             {
@@ -465,13 +465,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
 
         public static readonly DependencyProperty AberrationSizeProperty =
             DependencyProperty.Register("AberrationSize", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(0.25D)), PixelShaderConstantCallback(23)));
+                new UIPropertyMetadata(0.25D, PixelShaderConstantCallback(23)));
 
         public double AberrationSize
         {
             get
             {
-                return ((double)(GetValue(AberrationSizeProperty)));
+                return (double)GetValue(AberrationSizeProperty);
             }
             set
             {
@@ -485,13 +485,13 @@ namespace TurbulenceTunnelEffect.SharderEffect
         /// </summary>
         public static readonly DependencyProperty DotSizeProperty =
             DependencyProperty.Register("DotSize", typeof(double), typeof(TurbulenceTunnel2),
-                new UIPropertyMetadata(((double)(5D)), PixelShaderConstantCallback(24)));
+                new UIPropertyMetadata(5D, PixelShaderConstantCallback(24)));
 
         public double DotSize
         {
             get
             {
-                return ((double)(GetValue(DotSizeProperty)));
+                return (double)GetValue(DotSizeProperty);
             }
             set
             {

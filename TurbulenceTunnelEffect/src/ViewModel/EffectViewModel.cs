@@ -6,7 +6,7 @@ namespace TurbulenceTunnelEffect.ViewModel
 {
     class EffectViewModel : ViewModelBase
     {
-        public Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+        public Dictionary<string, EffectView> _effectManager = new Dictionary<string, EffectView>();
 
         static Lazy<EffectViewModel> lazyVM = new Lazy<EffectViewModel>(() =>
         {
