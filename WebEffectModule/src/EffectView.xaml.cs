@@ -80,8 +80,8 @@ namespace WebEffectModule
             }
             return dpiX / 96.0;
         }
-        private ChromiumWebBrowser _browers = null;
-        private ChromiumWebBrowser Browser => _browers;
+        private ChromiumWebBrowser _browser = null;
+        private ChromiumWebBrowser Browser => _browser;
         private ConfigWindow _configWindow = null;
 
         private string _dllDictPath = "";
@@ -132,14 +132,14 @@ namespace WebEffectModule
         {
             try
             {
-                var test = _gfftBuffer;
+                var spectrum = _gfftBuffer;
                 if (_lineSpectrum != null)
                 {
-                    test = _lineSpectrum?.livelyGetSystemAudioSpectrum();
+                    spectrum = _lineSpectrum?.livelyGetSystemAudioSpectrum();
                 }
-                if (test != null)
+                if (spectrum != null)
                 {
-                    ExecuteScriptAsync("livelyAudioListener", test);
+                    ExecuteScriptAsync("livelyAudioListener", spectrum);
                 }
             }
             catch (Exception ex)
@@ -187,14 +187,14 @@ namespace WebEffectModule
                 vm.sEffectPath = "localfolder://" + Path.GetFileName(srcFile);
 
                 // Each view has its own browser, made the first time it shows an effect.
-                if (_browers == null)
+                if (_browser == null)
                 {
-                    _browers = new CefSharp.Wpf.HwndHost.ChromiumWebBrowser();
-                    _browers.LoadingStateChanged += Browser_LoadingStateChanged;
-                    _browers.ConsoleMessage += Browser_ConsoleMessage;
-                    _browers.LoadError += Browser_LoadError;
+                    _browser = new CefSharp.Wpf.HwndHost.ChromiumWebBrowser();
+                    _browser.LoadingStateChanged += Browser_LoadingStateChanged;
+                    _browser.ConsoleMessage += Browser_ConsoleMessage;
+                    _browser.LoadError += Browser_LoadError;
 
-                    Back.Children.Add(_browers);
+                    Back.Children.Add(_browser);
                 }
             }
             catch (Exception ex)
@@ -212,7 +212,7 @@ namespace WebEffectModule
 
         private void OnHookMouseUp(object sender, MouseEventArgs e)
         {
-            Point point = new Point((int)e.X, (int)e.Y);
+            Point point = new Point(e.X, e.Y);
             ScreenToClient(_ownHwnd, ref point);
 
             point.X = (int)(point.X / _dpi);
@@ -253,7 +253,7 @@ namespace WebEffectModule
 
         private void OnHookMouseDown(object sender, MouseEventArgs e)
         {
-            Point point = new Point((int)e.X, (int)e.Y);
+            Point point = new Point(e.X, e.Y);
             ScreenToClient(_ownHwnd, ref point);
 
             point.X = (int)(point.X / _dpi);
@@ -319,9 +319,9 @@ namespace WebEffectModule
                         vm.sEffectFunction = vm.WebItem.ConfigFunction;
                         if (System.IO.File.Exists(vm.WebItem.EffectConfigPath))
                         {
-                            string dllName = "we_" + vm.WebItem.Title + "_" + vm.WebItem.AppVersion;
-                            dllName = Regex.Replace(dllName, @"[?\\*|“<>:/]", "");
-                            vm.effectConfig = EffectConfigTool.EffectConfigParseFile(vm.WebItem.EffectConfigPath, dllName, _monitorIndex);
+                            string configName = "we_" + vm.WebItem.Title + "_" + vm.WebItem.AppVersion;
+                            configName = Regex.Replace(configName, @"[?\\*|“<>:/]", "");
+                            vm.effectConfig = EffectConfigTool.EffectConfigParseFile(vm.WebItem.EffectConfigPath, configName, _monitorIndex);
                         }
                     }
                     if (System.IO.File.Exists(vm.WebItem.EffectPath))
@@ -485,47 +485,47 @@ namespace WebEffectModule
             return JsonSerializer.Serialize(text ?? string.Empty);
         }
 
-        private void OnConfigValueChange(string arg1, string arg2)
+        private void OnConfigValueChange(string key, string value)
         {
             foreach (var item in vm.effectConfig.items)
             {
-                if (item.key == arg1)
+                if (item.key == key)
                 {
-                    string value;
+                    string script;
                     switch (item.typeIndex)
                     {
-                        case 1:
-                            value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + arg2.ToLower() + @");";
+                        case (int)EffectType.CheckBox:
+                            script = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + value.ToLower() + @");";
                             break;
 
-                        case 2:
-                            string color = arg2;
+                        case (int)EffectType.Color:
+                            string color = value;
 
                             if (color.Length > 8)
                             {
                                 color = color.Remove(1, 2);
                             }
-                            value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(color) + @");";
+                            script = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(color) + @");";
                             break;
 
-                        case 3:
-                            value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + arg2 + @");";
+                        case (int)EffectType.Slider:
+                            script = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + value + @");";
                             break;
 
-                        case 4:
-                            value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + arg2 + @");";
+                        case (int)EffectType.Dropdown:
+                            script = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + value + @");";
                             break;
 
-                        case 5:
-                            string url = "./" + item.folderItem.folder + "/" + arg2;
-                            value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(url) + @");";
+                        case (int)EffectType.FolderDropdown:
+                            string url = "./" + item.folderItem.folder + "/" + value;
+                            script = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(url) + @");";
                             break;
 
                         default:
-                            value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + arg2 + @");";
+                            script = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + value + @");";
                             break;
                     }
-                    Browser.GetMainFrame().ExecuteJavaScriptAsync(value);
+                    Browser.GetMainFrame().ExecuteJavaScriptAsync(script);
                 }
             }
         }
@@ -630,7 +630,7 @@ namespace WebEffectModule
                 {
                     System.Windows.Application.Current.Dispatcher.InvokeAsync(() =>
                     {
-                        _browers.Visibility = System.Windows.Visibility.Visible;
+                        _browser.Visibility = System.Windows.Visibility.Visible;
                     });
                     return;
                 }
@@ -646,28 +646,28 @@ namespace WebEffectModule
                                 string value = "";
                                 switch (item.typeIndex)
                                 {
-                                    case 1:
+                                    case (int)EffectType.CheckBox:
                                         value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + item.checkboxItem.value.ToString().ToLower() + @");";
                                         break;
 
-                                    case 2:
+                                    case (int)EffectType.Color:
                                         value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(item.colorItem.value.ToString()) + @");";
                                         break;
 
-                                    case 3:
+                                    case (int)EffectType.Slider:
                                         value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + item.sliderItem.value.ToString() + @");";
                                         break;
 
-                                    case 4:
+                                    case (int)EffectType.Dropdown:
                                         value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + item.dropdownItem.value.ToString() + @");";
                                         break;
 
-                                    case 5:
+                                    case (int)EffectType.FolderDropdown:
                                         string shortFileName = "./" + item.folderItem.folder + "/" + item.folderItem.value;
                                         value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(shortFileName) + @");";
                                         break;
 
-                                    case 6:
+                                    case (int)EffectType.FolderSelect:
                                         string url = "file:///" + item.folderSelItem.value;
                                         value = vm.sEffectFunction + "(" + ToScriptString(item.key) + ", " + ToScriptString(url) + @");";
                                         break;
@@ -687,7 +687,7 @@ namespace WebEffectModule
                             }
                         }
                         System.Console.WriteLine(strFun);
-                        _browers.Visibility = System.Windows.Visibility.Visible;
+                        _browser.Visibility = System.Windows.Visibility.Visible;
                     });
                 });
 
@@ -715,16 +715,16 @@ namespace WebEffectModule
 
     public class EffectViewImpl
     {
-        private static Dictionary<string, EffectView> _effectManger = new Dictionary<string, EffectView>();
+        private static Dictionary<string, EffectView> _effectManager = new Dictionary<string, EffectView>();
 
         public static System.Windows.FrameworkElement CreateView(string guid, int monitorIndex, string dllPath)
         {
-            if (_effectManger.ContainsKey(guid))
+            if (_effectManager.ContainsKey(guid))
             {
-                return _effectManger[guid];
+                return _effectManager[guid];
             }
-            _effectManger[guid] = new EffectView(monitorIndex, dllPath);
-            return _effectManger[guid];
+            _effectManager[guid] = new EffectView(monitorIndex, dllPath);
+            return _effectManager[guid];
         }
 
         public static void NotifyEffect(Dictionary<string, Object> cfg)
@@ -736,9 +736,9 @@ namespace WebEffectModule
                     return;
                 }
                 var guid = cfg["guid"].ToString();
-                if (_effectManger.ContainsKey(guid))
+                if (_effectManager.ContainsKey(guid))
                 {
-                    var view = _effectManger[guid];
+                    var view = _effectManager[guid];
                     view?.NotifyEffect(cfg);
                 }
             }
