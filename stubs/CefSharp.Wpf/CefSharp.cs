@@ -1,6 +1,6 @@
 // Stub: a plain stand-in for CefSharp (the Chromium browser for WPF), which is a whole browser
-// engine and is not served here. It holds the types and members WelmeVan (002) and
-// WebEffectModule (009) call, in the namespaces they import. There is no browser: a
+// engine and is not served here. It holds the types and members WelmeVan and
+// WebEffectModule call, in the namespaces they import. There is no browser: a
 // ChromiumWebBrowser shows nothing, and loading an address only raises the address and loading
 // events, so the code that waits for a page goes on; scripts sent to it are dropped.
 using System;
