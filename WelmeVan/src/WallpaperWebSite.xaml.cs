@@ -26,7 +26,7 @@ namespace WelmeVan
 
         public bool IsShow() { return _show; }
         private bool _show;
-        private ChromiumWebBrowser _browers = null;
+        private ChromiumWebBrowser _browser = null;
         public WallpaperWebSite()
         {
             // CEF setup runs before the XAML loads. A failure is shown in a message box and
@@ -54,18 +54,18 @@ namespace WelmeVan
         {
             // Created once, on first Show; later Shows keep the existing browser and its current
             // page.
-            if(null == _browers)
+            if(null == _browser)
             {
-                _browers = new ChromiumWebBrowser();
-                _browers.LifeSpanHandler = new CefLifeSpanHandler();
-                _browers.MenuHandler = new CefNullMenuHandler();
-                this.Main.Children.Add(_browers);
-                _browers.AddressChanged += _browers_AddressChanged;
-                _browers.LoadingStateChanged += _browers_LoadingStateChanged;
-                _browers.ConsoleMessage += _browers_ConsoleMessage;
-                _browers.LoadError += _browers_LoadError;
+                _browser = new ChromiumWebBrowser();
+                _browser.LifeSpanHandler = new CefLifeSpanHandler();
+                _browser.MenuHandler = new CefNullMenuHandler();
+                this.Main.Children.Add(_browser);
+                _browser.AddressChanged += _browser_AddressChanged;
+                _browser.LoadingStateChanged += _browser_LoadingStateChanged;
+                _browser.ConsoleMessage += _browser_ConsoleMessage;
+                _browser.LoadError += _browser_LoadError;
                 // iImgLibSelIndex must be 0 to 2, the indexes of _mainPage.
-                _browers.Address = _mainPage[MainVM.Instance.iImgLibSelIndex];
+                _browser.Address = _mainPage[MainVM.Instance.iImgLibSelIndex];
             }
         }
         /// <summary>
@@ -73,15 +73,15 @@ namespace WelmeVan
         /// Show builds a new browser.
         /// </summary>
         public void Destroy() {
-            if (null != _browers && !_show)
+            if (null != _browser && !_show)
             {
-                this.Main.Children.Remove(_browers);
-                _browers.Dispose();
-                _browers = null;
+                this.Main.Children.Remove(_browser);
+                _browser.Dispose();
+                _browser = null;
             }
         }
 
-        private void _browers_LoadError(object sender, LoadErrorEventArgs e)
+        private void _browser_LoadError(object sender, LoadErrorEventArgs e)
         {
             switch(e.ErrorCode)
             {
@@ -93,11 +93,11 @@ namespace WelmeVan
                     break;
             }
         }
-        private void _browers_ConsoleMessage(object sender, ConsoleMessageEventArgs e)
+        private void _browser_ConsoleMessage(object sender, ConsoleMessageEventArgs e)
         {
         }
 
-        private void _browers_LoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
+        private void _browser_LoadingStateChanged(object sender, LoadingStateChangedEventArgs e)
         {
            if(e.IsLoading)
             {
@@ -121,27 +121,27 @@ namespace WelmeVan
 
         public void RefreshImgLib()
         {
-            if (null != _browers)
+            if (null != _browser)
             {
-                _browers?.Load(_mainPage[MainVM.Instance.iImgLibSelIndex]);
+                _browser?.Load(_mainPage[MainVM.Instance.iImgLibSelIndex]);
             }
         }
 
         private void forward_Click(object sender, RoutedEventArgs e)
         {
-            _browers?.Forward();
+            _browser?.Forward();
         }
 
         private void back_Click(object sender, RoutedEventArgs e)
         {
-            _browers?.Back();
+            _browser?.Back();
         }
 
         private void home_Click(object sender, RoutedEventArgs e)
         {
-            if (null != _browers)
+            if (null != _browser)
             {
-                _browers?.Load(_mainPage[MainVM.Instance.iImgLibSelIndex]);
+                _browser?.Load(_mainPage[MainVM.Instance.iImgLibSelIndex]);
             }
         }
 
@@ -160,7 +160,7 @@ namespace WelmeVan
 
         private void refresh_Click(object sender, RoutedEventArgs e)
         {
-            _browers?.Reload();
+            _browser?.Reload();
         }
 
       
@@ -183,7 +183,7 @@ namespace WelmeVan
         /// Runs on every address change. Image pages start a download and then navigate back, so
         /// the gallery stays on screen.
         /// </summary>
-        private void _browers_AddressChanged(object sender, DependencyPropertyChangedEventArgs e)
+        private void _browser_AddressChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             string str = e.NewValue.ToString();
             {
@@ -212,7 +212,7 @@ namespace WelmeVan
                     },false);
                     // Back runs right after the download starts; the callback that sets the
                     // wallpaper runs later.
-                    _browers.Back();
+                    _browser.Back();
                 }
 
 
@@ -227,7 +227,7 @@ namespace WelmeVan
                         // another download.
                         if (MainVM.Instance.iCurDownloadCount > 0)
                         {
-                            _browers.Back();
+                            _browser.Back();
                             return;
                         }
 
@@ -240,7 +240,7 @@ namespace WelmeVan
                         // on the images host.
                         string strSrcFile = "https://images.wallpaperscraft.com/image/single/" + Name + ".jpg";
 
-                        _browers.Back();
+                        _browser.Back();
                         string folder = MainVM.Instance.GetTempDownloadFolder();
                         string file = System.IO.Path.Combine(folder, Name + ".jpg");
                         // Name comes from the page address, so the combined path must stay under
@@ -265,7 +265,7 @@ namespace WelmeVan
                     {
                         if (MainVM.Instance.iCurDownloadCount > 0)
                         {
-                            _browers.Back();
+                            _browser.Back();
                             return;
                         }
 
@@ -275,7 +275,7 @@ namespace WelmeVan
                         // "abc_1280x720.jpg".
                         string strSrcFile = "https://images.wallpaperscraft.com/image/single/" + Name + "_1280x720.jpg";
 
-                        _browers.Back();
+                        _browser.Back();
                         string folder = MainVM.Instance.GetTempDownloadFolder();
                         string file = System.IO.Path.Combine(folder, Name + "_1280x720.jpg");
                         if (!IsInsideFolder(folder, file))
