@@ -623,32 +623,32 @@ namespace MetalBallEffect
 
         void SetColorChange()
         {
-            int R1 = _orgColor.R * 256;
-            int G1 = _orgColor.G * 256;
-            int B1 = _orgColor.B * 256;
+            int R = _orgColor.R * 256;
+            int G = _orgColor.G * 256;
+            int B = _orgColor.B * 256;
 
-            int incR = -(R1 - _changeColor.R * 256) / 255;
-            int incG = -(G1 - _changeColor.G * 256) / 255;
-            int incB = -(B1 - _changeColor.B * 256) / 255;
+            int incR = -(R - _changeColor.R * 256) / 255;
+            int incG = -(G - _changeColor.G * 256) / 255;
+            int incB = -(B - _changeColor.B * 256) / 255;
 
             if (_argColor.Count == 0)
             {
                 for (int i = 0; i < 256; i++)
                 {
-                    _argColor.Add(System.Windows.Media.Color.FromRgb((byte)(R1 / 256), (byte)(G1 / 256), (byte)(B1 / 256)));
-                    R1 += incR;
-                    G1 += incG;
-                    B1 += incB;
+                    _argColor.Add(System.Windows.Media.Color.FromRgb((byte)(R / 256), (byte)(G / 256), (byte)(B / 256)));
+                    R += incR;
+                    G += incG;
+                    B += incB;
                 }
             }
             else
             {
                 for (int i = 0; i < 256; i++)
                 {
-                    _argColor[i] = System.Windows.Media.Color.FromRgb((byte)(R1 / 256), (byte)(G1 / 256), (byte)(B1 / 256));
-                    R1 += incR;
-                    G1 += incG;
-                    B1 += incB;
+                    _argColor[i] = System.Windows.Media.Color.FromRgb((byte)(R / 256), (byte)(G / 256), (byte)(B / 256));
+                    R += incR;
+                    G += incG;
+                    B += incB;
                 }
             }
         }
