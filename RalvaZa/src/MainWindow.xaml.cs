@@ -538,7 +538,7 @@ namespace RalvaZa
 
                 var contextMenuStrip = new System.Windows.Forms.ContextMenuStrip();
                 var bgToolStripMenuItem = new ToolStripMenuItem("设置背景");
-                bgToolStripMenuItem.Click += setBackgroudClicked;
+                bgToolStripMenuItem.Click += setBackgroundClicked;
                 contextMenuStrip.Items.Add(bgToolStripMenuItem);
 
                 var wndToolStripMenuItem = new ToolStripMenuItem("设置窗口");
@@ -574,7 +574,7 @@ namespace RalvaZa
             }
         }
 
-        private void setBackgroudClicked(object sender, EventArgs e)
+        private void setBackgroundClicked(object sender, EventArgs e)
         {
             SetWindowToWallpaper();
         }
